@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace Vellalia.Core.Localization
+{
+	public class MultiLanguageSupport
+	{
+		private static Dictionary<string, AppCulture> cultures = new Dictionary<string, AppCulture>();
+		private static string defaultCulture = "";
+		
+		protected static bool SupportsCulture(string culture)
+		{
+			return cultures.ContainsKey(culture);
+		}
+		
+		public static string CurrentCultureName
+		{
+			get
+			{
+				string currentCulture = "en";
+				if (CultureInfo.CurrentCulture != null)
+				{
+					currentCulture = CultureInfo.CurrentCulture.TwoLetterISOLanguageName;
+				}
+				if (!SupportsCulture(currentCulture))
+				{
+					return defaultCulture;
+				}
+				return currentCulture;
+			}
+		}
+		
+		public static AppCulture CurrentCulture
+		{
+			get
+			{
+				AppCulture result = null;
+				cultures.TryGetValue(CurrentCultureName, out result);
+				return result;
+			}
+		}
+		
+		public static void RegisterCultureSupport(string culture, bool isDefault)
+		{
+			cultures[culture] = new AppCulture(culture);
+			if (isDefault)
+				defaultCulture = culture;
+		}
+		
+		public static void Initialize()
+		{
+			UnInitialize();
+			
+			RegisterCultureSupport("en", true);
+			RegisterCultureSupport("de", false);
+			
+			AddLocalizedString("de", "dialog_buttonYes", "Ja");
+			AddLocalizedString("en", "dialog_buttonYes", "Yes");
+
+			AddLocalizedString("de", "dialog_buttonNo", "Nein");
+			AddLocalizedString("en", "dialog_buttonNo", "No");
+
+			AddLocalizedString("de", "dialog_titel", "Musik unterbrechen");
+			AddLocalizedString("en", "dialog_titel", "Can play game music?");
+			AddLocalizedString("de", "dialog_query", "Möchtest du die Musik unterbrechen, um die Hintergrundmusik des Spiels zu hören?");
+			AddLocalizedString("en", "dialog_query", "Is it ok to stop currently playing music and play the game music?");
+		}
+			
+		public static void UnInitialize()
+		{
+			cultures.Clear();
+		}
+		
+		public static string FormatLocalizedTexture(string root, string name)
+		{
+			if (root == "")
+			{
+				return (CurrentCultureName + "/" + name);
+			}
+			else
+			{
+				return (root + "/" + CurrentCultureName + "/" + name);
+			}
+		}
+		
+		public static void AddLocalizedString(string culture, string name, string value)
+		{
+			AppCulture ac;
+			if(cultures.TryGetValue(culture, out ac))
+			{
+				ac.AddLocalizedString(name, value);
+			}
+		}
+		
+		public static string GetLocalizedString(string culture, string name)
+		{
+			AppCulture ac;
+			if(cultures.TryGetValue(culture, out ac))
+			{
+				return ac.GetLocalizedString(name);
+			}
+			return "";
+		}
+		
+		public static string GetLocalizedString(string name)
+		{
+            return GetLocalizedString(CurrentCultureName, name);
+        }
+
+        public static string[] GetLocalizedStringList(string name)
+        {
+            string str = GetLocalizedString(name);
+            return str.Split(new string[] { "\n" }, StringSplitOptions.None);
+        }
+
+        public static string[] GetLocalizedStringList(string name, string[] args)
+        {
+            string str = GetLocalizedString(name);
+            str = String.Format(str, args);
+            return str.Split(new string[] { "\n" }, StringSplitOptions.None);
+        }
+
+
+        /// <summary>
+        /// Formats a number according to current locale.
+        /// </summary>
+        /// <param name="font">The number is checked in this font. Not found letter of string are replaced by a '.'</param>
+        public static string FormatNumber(float number, SpriteFont font, string format)
+        {
+            string s = number.ToString(format, CurrentCulture.CultureInfo);
+            int i = 0;
+            while (i < s.Length)
+            {
+                if (!font.Characters.Contains(s[i]) || (Convert.ToString(s[i]).Trim() == ""))
+                {
+                    s = s.Remove(i, 1);
+                    s = s.Insert(i, ".");
+                }
+                else
+                {
+                    i++;
+                }
+            }
+            return s;
+        }
+
+        /// <summary>
+        /// Checks if string can be rendered by font and deletes not existing characters.
+        /// </summary>
+        public static string CheckString(string s, SpriteFont font)
+        {
+            int i = 0;
+            while (i < s.Length)
+            {
+                if (!font.Characters.Contains(s[i]) || (Convert.ToString(s[i]).Trim() == ""))
+                {
+                    s = s.Remove(i, 1);
+                }
+                else
+                {
+                    i++;
+                }
+            }
+            return s;
+        }
+		
+	}
+}

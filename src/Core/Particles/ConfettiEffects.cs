@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Input.Touch;
+
+using Vellalia.Core.Animation;
+using Vellalia.Core.Widgets;
+using Vellalia.Core.Interfaces;
+using Vellalia.Core.SpriteBatchExt;
+using Vellalia.Core.RNG;
+
+namespace Vellalia.Core.Particles
+{
+	public class ConfettiEffects : Widget
+	{
+		private bool enabled = false;
+		private List<ParticleConfetti> items = new List<ParticleConfetti>();
+
+		public string TextureParticleName = "Textures/particleConfetti";
+		
+
+		public ConfettiEffects(IWidgetManager manager, IWidget parent) : base(manager, parent)
+		{
+		}
+
+		public void Start(Vector2 position, int delay, float scale, Color color)
+		{
+			ParticleConfetti system = new ParticleConfetti();
+			system.Color = color;
+			system.Scale = scale;
+			system.Position = position;
+			system.LifeTime = TimeSpan.FromSeconds(7);
+			system.Start();
+			this.items.Add(system);
+			
+			this.enabled = true;
+		}
+		
+		public void StartRandom()
+		{
+			Color[] textures ={ Color.Blue,Color.Yellow,Color.Red,Color.Fuchsia,Color.White,Color.Lime };
+			for (int i = 0; i < 90; i++)
+			{
+				Vector2 position = new Vector2(0,-CasinoRNG.GetNumberRange(30,400));
+				position.X = CasinoRNG.GetNumberRange(0, 800);
+				this.Start(position, CasinoRNG.GetNumberRange(0,100), 1.0f, textures[CasinoRNG.GetNumberRange(0, 6)]);
+			}
+		}
+		public void StartRandom(Color color)
+		{
+			for (int i = 0; i < 90; i++)
+			{
+				Vector2 position = new Vector2(0,-CasinoRNG.GetNumberRange(30,400));
+				position.X = CasinoRNG.GetNumberRange(0, 800);
+				this.Start(position, CasinoRNG.GetNumberRange(0,100), 1.0f, color);
+			}
+		}
+
+		public override void LoadContent(ContentManager content)
+		{
+		}
+
+		public override void Update(GameTime gameTime)
+		{
+			if (enabled)
+			{
+				List<ParticleConfetti> temp = new List<ParticleConfetti>();
+				for (int i = 0; i < this.items.Count; i++)
+				{
+					if (this.items[i].Enabled)
+					{
+						this.items[i].Update(gameTime);
+						if (!this.items[i].Enabled)
+							temp.Add(this.items[i]);
+					}
+				}
+				for (int i = 0; i < temp.Count; i++)
+				{
+					this.items.Remove(temp[i]);
+				}
+
+				this.enabled = this.items.Count > 0;
+			}
+			
+			base.Update(gameTime);
+		}
+
+		public override void Draw(SpriteBatch spriteBatch)
+		{
+			this.Draw(spriteBatch, 0);
+		}
+		
+		public void Stop()
+		{
+			enabled = false;
+			items.Clear();
+			Visible = false;
+		}
+		
+		protected void Draw(SpriteBatch batch, int layer)
+		{
+			if (this.enabled)
+			{
+				batch.Begin();
+				try
+				{
+					for (int i = 0; i < this.items.Count; i++)
+					{
+						if (this.items[i].Enabled)
+							this.items[i].Draw(batch);
+					}
+				}
+				finally
+				{
+					batch.End();
+				}
+			}
+		}
+		
+	}
+}

@@ -1,0 +1,10 @@
+using System;
+
+namespace Vellalia.UI
+{
+    public class SlotGameBarEventArgs
+        : EventArgs
+    {
+        public SlotGameBarButton Button;
+    }
+}
