@@ -7,8 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using Vellalia.Core;
-using Vellalia.Core.Graphics;
-using Vellalia.Core.Extensions;
 using Vellalia.Core.Widgets;
 using Vellalia.Core.Interfaces;
 using Vellalia.Core.UI;

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Input.Touch;
 
 
-using Vellalia.Core.Extensions;
 using Vellalia.Core.Animation;
 using Vellalia.Core.Widgets;
 using Vellalia.Core.Interfaces;

@@ -5,8 +5,6 @@ using Microsoft.Xna.Framework.Content;
 
 using Vellalia.Core.Widgets;
 using Vellalia.Core.Interfaces;
-using Vellalia.Core.Extensions;
-using Vellalia.Core.Graphics;
 
 using System.Collections.Generic;
 using Microsoft.Xna.Framework.Input.Touch;

@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using Android.Content.PM;
 
 using Vellalia.Core.Animation;
 using Vellalia.Core.Interfaces;
@@ -414,7 +413,7 @@ namespace Vellalia.Objects
 			Android.Content.Intent intent = new Android.Content.Intent(Android.Content.Intent.ActionView, uri);    
 
 			//Starts the browser activity
-			Microsoft.Xna.Framework.Game.Activity.StartActivity(intent);  
+			SlotmachineGame.Activity.StartActivity(intent);  
 		}
 
 		void StoreManager_OnPurchased(object sender, PurchasedEventArgs e)

@@ -29,7 +29,7 @@ namespace Vellalia.Core.Animation
 		
 		public event EventHandler OnFinished;
 		
-		public void Start(TimeSpan duration, int dir) {
+		public void Start(TimeSpan duration, int dir = 1) {
 			if (!this.enabled) {
 				this.duration = duration;
 				this.animationDirection = dir;

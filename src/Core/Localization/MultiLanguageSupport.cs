@@ -66,6 +66,33 @@ namespace Vellalia.Core.Localization
 			AddLocalizedString("en", "dialog_titel", "Can play game music?");
 			AddLocalizedString("de", "dialog_query", "Möchtest du die Musik unterbrechen, um die Hintergrundmusik des Spiels zu hören?");
 			AddLocalizedString("en", "dialog_query", "Is it ok to stop currently playing music and play the game music?");
+
+			AddLocalizedString("de", "menu_newgame", "Neues Spiel");
+			AddLocalizedString("en", "menu_newgame", "New game");
+			AddLocalizedString("de", "menu_sound_on", "Sound an");
+			AddLocalizedString("en", "menu_sound_on", "Sound on");
+			AddLocalizedString("de", "menu_sound_off", "Sound aus");
+			AddLocalizedString("en", "menu_sound_off", "Sound off");
+			AddLocalizedString("de", "menu_music_on", "Musik an");
+			AddLocalizedString("en", "menu_music_on", "Music on");
+			AddLocalizedString("de", "menu_music_off", "Musik aus");
+			AddLocalizedString("en", "menu_music_off", "Music off");
+			AddLocalizedString("de", "menu_back", "Zurück");
+			AddLocalizedString("en", "menu_back", "Back");
+			AddLocalizedString("de", "menu_fullversion", "Vollversion");
+			AddLocalizedString("en", "menu_fullversion", "Full version");
+			AddLocalizedString("de", "menu_purchase", "Kaufen");
+			AddLocalizedString("en", "menu_purchase", "Purchase");
+			AddLocalizedString("de", "menu_on", "An");
+			AddLocalizedString("en", "menu_on", "On");
+			AddLocalizedString("de", "menu_off", "Aus");
+			AddLocalizedString("en", "menu_off", "Off");
+			AddLocalizedString("de", "menu_purchase_complete", "Vielen Dank!\nDie Vollversion ist\nfreigeschaltet.");
+			AddLocalizedString("en", "menu_purchase_complete", "Thank you!\nThe full version\nis unlocked.");
+			AddLocalizedString("de", "menu_expired", "Die Testphase\nist abgelaufen.\nKaufe die Vollversion.");
+			AddLocalizedString("en", "menu_expired", "The trial period\nhas expired.\nPurchase the full version.");
+			AddLocalizedString("de", "menu_offline", "Die Testversion braucht\neine Internetverbindung.\nOder kaufe die Vollversion.");
+			AddLocalizedString("en", "menu_offline", "The trial version needs\nan internet connection.\nOr purchase the full version.");
 		}
 			
 		public static void UnInitialize()

@@ -24,6 +24,16 @@ namespace Vellalia.Core.Net
 		#region Fields
 		
 		static CasinoClient instance;
+
+		/// <summary>
+		/// Address of the casino's gaming API; the start sets it from its command line or environment.
+		/// </summary>
+		public static string ServerAddress = "http://www.gaming-api.example/";
+
+		/// <summary>
+		/// Address of the random number service that QueryRandom asks.
+		/// </summary>
+		public static string RandomAddress = "http://www.random.org/";
 		
 		#endregion Fields
 		#region Protected methods
@@ -51,7 +61,7 @@ namespace Vellalia.Core.Net
 					return null;
 				}
 				
-				string uri = "http://www.gaming-api.example/gamingapi.php?function=" + method;
+				string uri = ServerAddress + "gamingapi.php?function=" + method;
 			
 				for (int i = names.GetLowerBound(0); i <= names.GetUpperBound(0); i++)
 				{
@@ -329,7 +339,7 @@ namespace Vellalia.Core.Net
             try
             {
                 // start web request
-                Uri uri = new Uri("http://www.gaming-api.example/gamingapi.php?function=apiLogPurchase2");
+                Uri uri = new Uri(ServerAddress + "gamingapi.php?function=apiLogPurchase2");
                 if (uri != null)
                 {
                     HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(uri);
@@ -439,7 +449,7 @@ namespace Vellalia.Core.Net
 			try
 			{
 				// start web request
-				Uri uri = new Uri("http://www.random.org/integers/?num=" + num.ToString() + "&min=" + min.ToString() + "&max=" + max.ToString() + "&col=1&base=10&format=plain&rnd=new");
+				Uri uri = new Uri(RandomAddress + "integers/?num=" + num.ToString() + "&min=" + min.ToString() + "&max=" + max.ToString() + "&col=1&base=10&format=plain&rnd=new");
 				if (uri != null)
 				{
 					HttpWebRequest request = (HttpWebRequest)HttpWebRequest.Create(uri);

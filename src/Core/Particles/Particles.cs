@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Input.Touch;
 using Microsoft.Xna.Framework.Graphics;
 using Vellalia.Core.Interfaces;
 using Vellalia.Core.Widgets;
-using Vellalia.Core.Helpers;
 using Vellalia.Core.RNG;
 using Vellalia.Core.SpriteBatchExt;
 using System.Collections.Generic;

@@ -5,9 +5,6 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.OS;
-using Android.Runtime;
-using Android.Views;
-using Android.Widget;
 
 using Xamarin.InAppBilling;
 using Xamarin.InAppBilling.Utilities;

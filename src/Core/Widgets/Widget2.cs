@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
 using Vellalia.Core.Animation;
-using Vellalia.Core.Gestures;
 using Vellalia.Core.Interfaces;
 
 namespace Vellalia.Core.Widgets

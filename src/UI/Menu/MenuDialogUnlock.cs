@@ -9,7 +9,6 @@ using Vellalia.Core.Sound;
 using Vellalia.Core.UI;
 using Vellalia.Core.UI2;
 using Vellalia.Core.Widgets;
-using Vellalia.UI.Menu.Base;
 using TextAlignment = Vellalia.Core.UI2.TextAlignment;
 
 namespace Vellalia.UI.Menu

@@ -1,0 +1,9 @@
+namespace Vellalia.Core.UI
+{
+	public enum TextAlignment
+	{
+		taLeft,
+		taCenter,
+		taRight
+	}
+}

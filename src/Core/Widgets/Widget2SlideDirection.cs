@@ -1,0 +1,8 @@
+namespace Vellalia.Core.Widgets
+{
+	public enum Widget2SlideDirection
+	{
+		dirHorizontal,
+		dirVertical
+	}
+}

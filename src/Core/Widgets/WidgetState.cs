@@ -1,0 +1,10 @@
+namespace Vellalia.Core.Widgets
+{
+	public enum WidgetState
+	{
+		Active,
+		Hidden,
+		TransitionOn,
+		TransitionOff
+	}
+}
