@@ -34,6 +34,7 @@ namespace Vellalia.Objects
 			textureScatterTop    = content.Load<Texture2D>("Moon/Symbols/Low/scatter_top");
 			textureScatterBottom = content.Load<Texture2D>("Moon/Symbols/Low/scatter_bottom");
 			textureBlank         = content.Load<Texture2D>("Moon/Textures/blank");
+			base.LoadContent(content);
 		}
 		
 		public override void ReleaseContent()

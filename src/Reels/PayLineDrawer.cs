@@ -46,6 +46,7 @@ namespace Vellalia.Reels
 		private TimeSpan interval = TimeSpan.FromMilliseconds(300);
 		private WinLines winlines;
 		private bool started;
+		private Texture2D texture;
 
 		public PayLine PayLine
 		{
@@ -86,6 +87,30 @@ namespace Vellalia.Reels
 			{
 				started = false;
 				timer.Stop();
+			}
+		}
+
+		public override void LoadContent(ContentManager content)
+		{
+			if (!line.Scatter) texture = content.Load<Texture2D>("Moon/Textures/Lines/line" + line.Line);
+		}
+
+		public override void UnLoadContent()
+		{
+			texture = null;
+		}
+
+		public override void Draw(SpriteBatch spriteBatch)
+		{
+			if (texture == null) return;
+			SpriteBatchExtension.Begin(spriteBatch);
+			try
+			{
+				spriteBatch.Draw(texture, LinePositions.Position(line.Line), FadeColor);
+			}
+			finally
+			{
+				spriteBatch.End();
 			}
 		}
 	}

@@ -18,6 +18,7 @@ namespace Vellalia.Core.Particles
 	{
 		private bool enabled = false;
 		private List<ParticleConfetti> items = new List<ParticleConfetti>();
+		private Texture2D texture = null;
 
 		public string TextureParticleName = "Textures/particleConfetti";
 		
@@ -29,6 +30,7 @@ namespace Vellalia.Core.Particles
 		public void Start(Vector2 position, int delay, float scale, Color color)
 		{
 			ParticleConfetti system = new ParticleConfetti();
+			system.Texture = texture;
 			system.Color = color;
 			system.Scale = scale;
 			system.Position = position;
@@ -61,6 +63,7 @@ namespace Vellalia.Core.Particles
 
 		public override void LoadContent(ContentManager content)
 		{
+			texture = content.Load<Texture2D>(TextureParticleName);
 		}
 
 		public override void Update(GameTime gameTime)

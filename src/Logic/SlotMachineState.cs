@@ -1,0 +1,11 @@
+namespace Vellalia.Logic
+{
+	public enum SlotMachineState
+	{
+		Ready,
+		Starting,
+		Spinning,
+		Finished,
+		Animation
+	}
+}

@@ -1,0 +1,9 @@
+namespace Vellalia.Objects
+{
+	public enum DialogBoxType
+	{
+		FeatureStart,
+		FeatureRetrigger,
+		FeatureEnd
+	}
+}

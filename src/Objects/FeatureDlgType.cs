@@ -1,0 +1,10 @@
+namespace Vellalia.Objects
+{
+	// row of featuretext
+	public enum FeatureDlgType
+	{
+		Win,
+		End,
+		Retrigger
+	}
+}

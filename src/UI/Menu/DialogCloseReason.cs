@@ -1,0 +1,8 @@
+namespace Vellalia.UI.Menu
+{
+    enum DialogCloseReason
+    {
+        drClose,
+        drBack
+    }
+}

@@ -1,0 +1,9 @@
+namespace Vellalia.UI.Menu
+{
+    enum ModalResult
+    {
+        mrNone,
+        mrYes,
+        mrNo
+    }
+}

@@ -1,0 +1,94 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Vellalia;
+using Vellalia.Objects;
+using Xunit;
+
+namespace Slotmachine.Tests
+{
+	public class GambleTests
+	{
+		Player player = new Player(TestGame.Manager, null);
+		CardGame game;
+		bool finished;
+
+		static bool IsRed(Card card)
+		{
+			return card.Type == CardType.Herz || card.Type == CardType.Karo;
+		}
+
+		// the game with the win at stake, started as the screen does
+		void Start(int win)
+		{
+			game = new CardGame(TestGame.Manager, null, player);
+			game.LoadContent(TestGame.Manager.ContentByName("default"));
+			game.OnFinished += (s, e) => finished = true;
+			player.ActionPunkteGewinn(win, false);
+			game.Start();
+		}
+
+		// a tap on red (or black), then the time the drawn card stays in view
+		void Pick(bool red)
+		{
+			TestGame.Tap(game, red ? 445 : 835, 298);
+			game.Update(TestGame.Frame(1100));
+		}
+
+		[Fact]
+		public void RightColourDoublesTheWinAndTheGambleGoesOn()
+		{
+			Start(100);
+			Pick(IsRed(game.deck[0]));
+			Assert.Equal(200, player.Logic.PunkteGewinn);
+			Assert.False(finished);
+
+			Pick(!IsRed(game.deck[0]));
+			Assert.Equal(0, player.Logic.PunkteGewinn);
+			Assert.True(finished);
+		}
+
+		[Fact]
+		public void ReachingTheLimitEndsTheGamble()
+		{
+			Start(player.Logic.GambleLimit - 1);
+			Pick(IsRed(game.deck[0]));
+			Assert.Equal(2 * player.Logic.GambleLimit - 2, player.Logic.PunkteGewinn);
+			Assert.True(finished);
+		}
+
+		[Fact]
+		public void CollectEndsTheGambleWithTheWinAndTheNextOneTakesTaps()
+		{
+			Start(100);
+			TestGame.Tap(game, 1060, 505);
+			Assert.True(finished);
+			Assert.Equal(100, player.Logic.PunkteGewinn);
+			Assert.False(game.Visible);
+
+			finished = false;
+			game.Start();
+			TestGame.Tap(game, 1060, 505);
+			Assert.True(finished);
+		}
+
+		[Fact]
+		public void DeckHoldsFourSuitsOf13Shuffled()
+		{
+			List<Card> cards = new CardFactory().GetCards();
+			Assert.Equal(52, cards.Count);
+			foreach (CardType type in Enum.GetValues(typeof(CardType)))
+				Assert.Equal(13, cards.Count(c => c.Type == type));
+			Assert.NotEqual(cards.Select(c => c.Type).OrderBy(t => t), cards.Select(c => c.Type));
+		}
+
+		[Fact]
+		public void UsedUpDeckIsReplacedByAFullOne()
+		{
+			Start(100);
+			game.deck.Clear();
+			game.Choose(true);
+			Assert.Equal(51, game.deck.Count);
+		}
+	}
+}
