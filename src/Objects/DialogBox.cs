@@ -105,6 +105,7 @@ namespace Vellalia.Objects
 
 			btnStart = new SimpleButton(manager, this, MultiLanguageSupport.FormatLocalizedTexture("Moon", "Textures/Feature/buttonFeature"));
 			btnStart.Visible = false;
+			btnStart.OnClick += btnStart_OnClick;
 
 			manager.CreateContent("dialogbox", "Content");
 		}
@@ -123,7 +124,6 @@ namespace Vellalia.Objects
 				btnStart.X 			= 640 - btnStart.Width/2;
 				btnStart.Y 			= 275;
 				btnStart.BatchDraw 	= false;
-				btnStart.OnClick += btnStart_OnClick;
 
 				base.LoadContent(content);
 			}			

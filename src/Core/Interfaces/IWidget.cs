@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
 
@@ -23,6 +24,7 @@ namespace Vellalia.Core.Interfaces
 		void UnregisterChild(IWidget child);
 
 		void Initialize();
+		void LoadContent(ContentManager content);
 		void Update(GameTime gameTime);
 		void Draw(SpriteBatch spriteBatch);
 		void PostRender(SpriteBatch spriteBatch);

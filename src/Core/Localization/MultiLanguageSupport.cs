@@ -93,6 +93,19 @@ namespace Vellalia.Core.Localization
 			AddLocalizedString("en", "menu_expired", "The trial period\nhas expired.\nPurchase the full version.");
 			AddLocalizedString("de", "menu_offline", "Die Testversion braucht\neine Internetverbindung.\nOder kaufe die Vollversion.");
 			AddLocalizedString("en", "menu_offline", "The trial version needs\nan internet connection.\nOr purchase the full version.");
+
+			AddLocalizedString("de", "unlock_lines10", "10 Gewinnlinien");
+			AddLocalizedString("en", "unlock_lines10", "10 win lines");
+			AddLocalizedString("de", "notify_unlocked", "10 Gewinnlinien freigeschaltet!");
+			AddLocalizedString("en", "notify_unlocked", "10 win lines unlocked!");
+			AddLocalizedString("de", "notify_nocredits", "Nicht genug Punkte.");
+			AddLocalizedString("en", "notify_nocredits", "Not enough credits.");
+			AddLocalizedString("de", "notify_refill_wait", "Keine Punkte mehr./nNeue Punkte gibt es in Kürze.");
+			AddLocalizedString("en", "notify_refill_wait", "No credits left./nNew credits will come shortly.");
+			AddLocalizedString("de", "notify_refill", "Neue Punkte sind da!");
+			AddLocalizedString("en", "notify_refill", "Your credits have been refilled!");
+			AddLocalizedString("de", "notify_purchase_error", "Der Kauf wurde nicht abgeschlossen.");
+			AddLocalizedString("en", "notify_purchase_error", "The purchase was not completed.");
 		}
 			
 		public static void UnInitialize()
