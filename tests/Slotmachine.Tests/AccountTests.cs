@@ -33,7 +33,7 @@ namespace Slotmachine.Tests
 			File.Delete(file);
 		}
 
-		static int FreePort()
+		internal static int FreePort()
 		{
 			TcpListener l = new TcpListener(IPAddress.Loopback, 0);
 			l.Start();

@@ -44,8 +44,13 @@ namespace Slotmachine.Tests
 		[Fact]
 		public void ButtonsReportEachTapOnce()
 		{
-			SlotGameBar bar = new SlotGameBar(TestGame.Manager, null);
-			bar.LoadContent(TestGame.Manager.ContentByName("default"));
+			TestGame.Play(ButtonsReport);
+		}
+
+		void ButtonsReport(TestGame game)
+		{
+			SlotGameBar bar = new SlotGameBar(game.Manager, null);
+			bar.LoadContent(game.Manager.ContentByName("default"));
 			List<SlotGameBarButton> taps = new List<SlotGameBarButton>();
 			bar.OnButtonClick += (s, e) =>
 			{

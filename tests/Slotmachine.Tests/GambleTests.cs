@@ -9,7 +9,8 @@ namespace Slotmachine.Tests
 {
 	public class GambleTests
 	{
-		Player player = new Player(TestGame.Manager, null);
+		TestGame testGame;
+		Player player;
 		CardGame game;
 		bool finished;
 
@@ -21,8 +22,8 @@ namespace Slotmachine.Tests
 		// the game with the win at stake, started as the screen does
 		void Start(int win)
 		{
-			game = new CardGame(TestGame.Manager, null, player);
-			game.LoadContent(TestGame.Manager.ContentByName("default"));
+			game = new CardGame(testGame.Manager, null, player);
+			game.LoadContent(testGame.Manager.ContentByName("default"));
 			game.OnFinished += (s, e) => finished = true;
 			player.ActionPunkteGewinn(win, false);
 			game.Start();
@@ -38,38 +39,53 @@ namespace Slotmachine.Tests
 		[Fact]
 		public void RightColourDoublesTheWinAndTheGambleGoesOn()
 		{
-			Start(100);
-			Pick(IsRed(game.deck[0]));
-			Assert.Equal(200, player.Logic.PunkteGewinn);
-			Assert.False(finished);
+			TestGame.Play(g =>
+			{
+				testGame = g;
+				player = new Player(g.Manager, null);
+				Start(100);
+				Pick(IsRed(game.deck[0]));
+				Assert.Equal(200, player.Logic.PunkteGewinn);
+				Assert.False(finished);
 
-			Pick(!IsRed(game.deck[0]));
-			Assert.Equal(0, player.Logic.PunkteGewinn);
-			Assert.True(finished);
+				Pick(!IsRed(game.deck[0]));
+				Assert.Equal(0, player.Logic.PunkteGewinn);
+				Assert.True(finished);
+			});
 		}
 
 		[Fact]
 		public void ReachingTheLimitEndsTheGamble()
 		{
-			Start(player.Logic.GambleLimit - 1);
-			Pick(IsRed(game.deck[0]));
-			Assert.Equal(2 * player.Logic.GambleLimit - 2, player.Logic.PunkteGewinn);
-			Assert.True(finished);
+			TestGame.Play(g =>
+			{
+				testGame = g;
+				player = new Player(g.Manager, null);
+				Start(player.Logic.GambleLimit - 1);
+				Pick(IsRed(game.deck[0]));
+				Assert.Equal(2 * player.Logic.GambleLimit - 2, player.Logic.PunkteGewinn);
+				Assert.True(finished);
+			});
 		}
 
 		[Fact]
 		public void CollectEndsTheGambleWithTheWinAndTheNextOneTakesTaps()
 		{
-			Start(100);
-			TestGame.Tap(game, 1060, 505);
-			Assert.True(finished);
-			Assert.Equal(100, player.Logic.PunkteGewinn);
-			Assert.False(game.Visible);
+			TestGame.Play(g =>
+			{
+				testGame = g;
+				player = new Player(g.Manager, null);
+				Start(100);
+				TestGame.Tap(game, 1060, 505);
+				Assert.True(finished);
+				Assert.Equal(100, player.Logic.PunkteGewinn);
+				Assert.False(game.Visible);
 
-			finished = false;
-			game.Start();
-			TestGame.Tap(game, 1060, 505);
-			Assert.True(finished);
+				finished = false;
+				game.Start();
+				TestGame.Tap(game, 1060, 505);
+				Assert.True(finished);
+			});
 		}
 
 		[Fact]
@@ -85,10 +101,15 @@ namespace Slotmachine.Tests
 		[Fact]
 		public void UsedUpDeckIsReplacedByAFullOne()
 		{
-			Start(100);
-			game.deck.Clear();
-			game.Choose(true);
-			Assert.Equal(51, game.deck.Count);
+			TestGame.Play(g =>
+			{
+				testGame = g;
+				player = new Player(g.Manager, null);
+				Start(100);
+				game.deck.Clear();
+				game.Choose(true);
+				Assert.Equal(51, game.deck.Count);
+			});
 		}
 	}
 }

@@ -11,12 +11,17 @@ namespace Slotmachine.Tests
 		[Fact]
 		public void ReelsStopInTurnOnTheGeneratedStopOrAtOnceOnStop()
 		{
-			Machine machine = new Machine(TestGame.Manager, null);
+			TestGame.Play(ReelsStop);
+		}
+
+		void ReelsStop(TestGame game)
+		{
+			Machine machine = new Machine(game.Manager, null);
 			machine.Initialize();
 			// strips without a win: reel i shows symbols 2i and 2i+1
 			machine.PARSheet.Reels = Enumerable.Range(0, 5).Select(i =>
 				new[] { (SlotSymbol)(2 * i), (SlotSymbol)(2 * i + 1), (SlotSymbol)(2 * i) }).ToArray();
-			machine.Player = new Player(TestGame.Manager, null);
+			machine.Player = new Player(game.Manager, null);
 			machine.Player.Logic.PunkteKonto = 1000;
 
 			for (int spin = 0; spin < 2; spin++)
@@ -46,7 +51,7 @@ namespace Slotmachine.Tests
 				// no win: back to Ready after the wait
 				for (int f = 0; f < 40 && machine.SlotState != SlotMachineState.Ready; f++)
 				{
-					TestGame.Manager.Update(TestGame.Frame(16));
+					game.Manager.Update(TestGame.Frame(16));
 					machine.Update(TestGame.Frame(16));
 				}
 				Assert.Equal(SlotMachineState.Ready, machine.SlotState);
