@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework.Input.Touch;
 using Vellalia;
 using Vellalia.Objects;
 using Xunit;
@@ -29,11 +30,12 @@ namespace Slotmachine.Tests
 			game.Start();
 		}
 
-		// a tap on red (or black), then the time the drawn card stays in view
+		// a tap on red (or black), then the time the drawn card stays in view, then a frame without a tap
 		void Pick(bool red)
 		{
 			TestGame.Tap(game, red ? 445 : 835, 298);
 			game.Update(TestGame.Frame(1100));
+			game.HandleInput(new TouchCollection(new TouchLocation[0]), new List<GestureSample>());
 		}
 
 		[Fact]
