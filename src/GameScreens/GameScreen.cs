@@ -246,7 +246,6 @@ namespace Vellalia.GameScreens
 			{
 				loginSeen = true;
 				slotmachine.LineCount = account.IsUnlocked(UnlockLines) ? 10 : 5;
-				player.ActionUpdateEinsatz();
 				player.LogicChanged();
 				if (account.TrialExpired || account.InternetIsNeeded)
 					ShowMenu();
@@ -309,6 +308,7 @@ namespace Vellalia.GameScreens
 			if (!Idle)
 				return;
 
+			player.ActionUpdateEinsatz();
 			if (account.Waiting && DateTime.Now >= account.WaitEnd)
 			{
 				player.ActionRefill();
@@ -498,8 +498,9 @@ namespace Vellalia.GameScreens
 		{
 			player.Logic.UpdatePunkteGewinn(0);
 			player.UpdatePunkteKonto(PlayerAccount.StartCredits);
-			player.ActionUpdateEinsatz();
 			PlayerAccount.Instance.Net_UpdateCredits();
+			if (PlayerAccount.Instance.Waiting)
+				PlayerAccount.Instance.EndWait();
 			mainMenu.Hide();
 		}
 
