@@ -123,9 +123,13 @@ namespace Vellalia.Core
 			set { inGameLoading = value; }
 		}
 
+		/// <summary>
+		/// Win animations are loaded for each win and released after it, as the slot machine
+		/// unloads their content when a win is over.
+		/// </summary>
 		public bool IsLowMemoryDevice
 		{
-			get { return false; }
+			get { return true; }
 		}
 		#endregion
 
