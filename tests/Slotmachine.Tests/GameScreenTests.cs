@@ -422,6 +422,7 @@ namespace Slotmachine.Tests
 			yield return () => screen.settings.IsActive && !screen.settings.InTransition;
 			game.Tap(766, 368);
 			Assert.False(game.Manager.SoundManager.SoundOn);
+			Assert.False(GameSettings.SoundOn);
 			yield return null;
 			game.Tap(766, 368);
 			Assert.True(game.Manager.SoundManager.SoundOn);

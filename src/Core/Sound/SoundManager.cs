@@ -5,6 +5,7 @@ using System.IO;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
 using Microsoft.Xna.Framework.Content;
+using Vellalia.Core.Logic;
 
 namespace Vellalia.Core.Sound
 {
@@ -18,8 +19,6 @@ namespace Vellalia.Core.Sound
 		private Dictionary<string, SoundEffect> music = new Dictionary<string, SoundEffect>();
 		private Dictionary<string, SoundEffectInstance> playingSounds = new Dictionary<string, SoundEffectInstance>();
 		private Dictionary<string, SoundEffectInstance> playingMusic = new Dictionary<string, SoundEffectInstance>();
-		private bool soundOn = true;
-		private bool musicOn = true;
 
 		private float songVolume = 1.0f;
 		private float fadeFrom = 1.0f;
@@ -31,22 +30,22 @@ namespace Vellalia.Core.Sound
 
 		public bool SoundOn
 		{
-			get { return soundOn; }
+			get { return GameSettings.SoundOn; }
 			set
 			{
-				soundOn = value;
-				if (!soundOn)
+				GameSettings.SoundOn = value;
+				if (!value)
 					StopAll(playingSounds);
 			}
 		}
 
 		public bool MusicOn
 		{
-			get { return musicOn; }
+			get { return GameSettings.MusicOn; }
 			set
 			{
-				musicOn = value;
-				if (!musicOn)
+				GameSettings.MusicOn = value;
+				if (!value)
 					StopAll(playingMusic);
 			}
 		}
@@ -76,7 +75,7 @@ namespace Vellalia.Core.Sound
 		/// </summary>
 		public void PlaySound(string name, bool loop)
 		{
-			if (soundOn)
+			if (SoundOn)
 				Play(sounds, playingSounds, name, loop, 1.0f);
 		}
 
@@ -86,7 +85,7 @@ namespace Vellalia.Core.Sound
 		public void PlaySoundNew(string name)
 		{
 			SoundEffect effect;
-			if (soundOn && TryGet(sounds, name, out effect))
+			if (SoundOn && TryGet(sounds, name, out effect))
 				effect.Play();
 		}
 
@@ -97,7 +96,7 @@ namespace Vellalia.Core.Sound
 
 		public void PlayMusic(string name, bool loop)
 		{
-			if (musicOn)
+			if (MusicOn)
 				Play(music, playingMusic, name, loop, songVolume);
 		}
 
