@@ -1,6 +1,5 @@
 using System;
-
-using Vellalia.Core.Serialization;
+using System.IO;
 
 namespace Vellalia.Core.Info
 {
@@ -9,22 +8,14 @@ namespace Vellalia.Core.Info
 		private static string anid;
 
 		/// <summary>
-		/// A stable id of this installation: made at the first run and kept.
+		/// The id of this machine, as Android's is the device's: /etc/machine-id, else the machine's name.
 		/// </summary>
 		public static string ANID
 		{
 			get
 			{
 				if (anid == null)
-				{
-					PersistentContainer pc = new PersistentContainer();
-					if (!pc.LoadFromFile("device.dat"))
-					{
-						pc.AsString("ANID", Guid.NewGuid().ToString("N"));
-						pc.SaveToFile("device.dat");
-					}
-					anid = pc.AsString("ANID");
-				}
+					anid = File.Exists("/etc/machine-id") ? File.ReadAllText("/etc/machine-id").Trim() : Environment.MachineName;
 				return anid;
 			}
 		}
