@@ -1,4 +1,6 @@
-// Stand-in for Android's Activity on the desktop: starting an activity only records its intent.
+// Stand-in for Android's Activity on the desktop: starting an activity records its intent and writes its action and
+// address on the console.
+using System;
 using Android.Content;
 
 namespace Android.App
@@ -10,6 +12,7 @@ namespace Android.App
 		public void StartActivity(Intent intent)
 		{
 			StartedIntent = intent;
+			Console.WriteLine("StartActivity " + intent.Action + " " + intent.Data);
 		}
 	}
 }
