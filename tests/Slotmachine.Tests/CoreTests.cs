@@ -1,11 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Vellalia.Core.Localization;
+using Vellalia.Core.Particles;
 using Vellalia.Core.RNG;
+using Vellalia.Core.Serialization;
 using Vellalia.Core.SpriteBatchExt;
 using Vellalia.Core.Timer;
+using Vellalia.Core.Widgets;
+using Vellalia.UI;
+using Vellalia.UI.Menu;
 using Xunit;
 
 namespace Slotmachine.Tests
@@ -35,6 +43,86 @@ namespace Slotmachine.Tests
 			Assert.False(timers.CheckTimerState("t"));
 			timers.ResetTimerState("t");
 			Assert.True(timers.CheckTimer("t"));
+
+			// a simple timer started again when it finishes runs again
+			SimpleTimer timer = new SimpleTimer();
+			timer.OnFinished += (s, e) => timer.Start(TimeSpan.FromMilliseconds(100));
+			timer.Start(TimeSpan.FromMilliseconds(100));
+			timer.Update(TestGame.Frame(100));
+			timer.Update(TestGame.Frame(50));
+			Assert.True(timer.Enabled);
+			Assert.False(timer.Finished);
+		}
+
+		[Fact]
+		public void FadesEndFullyInOrOutAlsoWithoutTime()
+		{
+			Widget2FadeTransition fade = new Widget2FadeTransition();
+			fade.FadeIn(TimeSpan.Zero);
+			fade.Update(TestGame.Frame(16));
+			Assert.False(fade.Active);
+			Assert.Equal(1f, fade.TransitionPosition);
+			fade.FadeOut(TimeSpan.FromMilliseconds(100));
+			fade.Update(TestGame.Frame(150));
+			Assert.False(fade.Active);
+			Assert.Equal(0f, fade.TransitionPosition);
+		}
+
+		[Fact]
+		public void ParticlesWaitTheirDelayAndKeepTheirSpeed()
+		{
+			ParticleGlowEffect glow = new ParticleGlowEffect();
+			glow.Start(Vector2.Zero, null, 2);
+			glow.Update(TestGame.Frame(1000));
+			glow.Update(TestGame.Frame(1000));
+			Assert.True(glow.Enabled);
+
+			ParticleStar star = new ParticleStar();
+			star.Speed = 6;
+			star.Start();
+			star.Update(TestGame.Frame(16));
+			Assert.Equal(5.9f, star.Speed, 3);
+		}
+
+		[Fact]
+		public void StoredTimeSpansFallBackToTheDefault()
+		{
+			PersistentContainer values = new PersistentContainer();
+			Assert.Equal(TimeSpan.Zero, values.AsTimeSpan("Wait"));
+			Assert.Equal(TimeSpan.FromSeconds(30), values.AsTimeSpanDef("Wait", TimeSpan.FromSeconds(30)));
+			values.AsString("Wait", "soon");
+			Assert.Equal(TimeSpan.FromSeconds(30), values.AsTimeSpanDef("Wait", TimeSpan.FromSeconds(30)));
+		}
+
+		[Fact]
+		public void WidgetsExitOnceAlsoWhenHiddenOrFading()
+		{
+			TestGame.Play(Exits);
+		}
+
+		static IEnumerable<Func<bool>> Exits(TestGame game)
+		{
+			yield return () => game.GameScreen.Idle;
+
+			// a widget leaving without a fade leaves once
+			int exits = 0;
+			Notifier notifier = new Notifier(game.Manager, null);
+			notifier.OnExitWidget += (s, e) => exits++;
+			notifier.ExitWidget(false, false, TimeSpan.Zero);
+			notifier.Update(TestGame.Frame(16));
+			notifier.Update(TestGame.Frame(16));
+			Assert.Equal(1, exits);
+
+			// a dialog leaves when hidden, and while it fades in
+			MenuDialogSettings settings = game.GameScreen.settings;
+			int dialogExits = 0;
+			settings.OnExitWidget += (s, e) => dialogExits++;
+			settings.ExitWidget(false);
+			Assert.Equal(1, dialogExits);
+			settings.BeginShow();
+			yield return () => settings.InTransition;
+			settings.ExitWidget(false);
+			yield return () => dialogExits == 2;
 		}
 
 		[Fact]
@@ -46,6 +134,13 @@ namespace Slotmachine.Tests
 			int[] shakes = Enumerable.Range(0, 2000).Select(i => CasinoRNG.GetNumberRange(-6, 6)).ToArray();
 			Assert.Equal(-6, shakes.Min());
 			Assert.Equal(5, shakes.Max());
+		}
+
+		// a font of the characters, each 10 wide, lines 20 high
+		static SpriteFont Font(string characters)
+		{
+			List<Rectangle> glyphs = characters.Select(c => new Rectangle(0, 0, 10, 20)).ToList();
+			return new SpriteFont(null, glyphs, glyphs, characters.ToList(), 20, 0, characters.Select(c => new Vector3(0, 10, 0)).ToList(), null);
 		}
 
 		[Fact]
@@ -63,6 +158,11 @@ namespace Slotmachine.Tests
 				Assert.Equal("en", MultiLanguageSupport.CurrentCultureName);
 				Assert.Equal(new[] { "Thank you!", "The full version", "is unlocked." }, MultiLanguageSupport.GetLocalizedStringList("menu_purchase_complete"));
 				Assert.Equal("Back", MultiLanguageSupport.GetLocalizedString("Back"));
+
+				// a font without the separators: they become points, even the point itself
+				string number = null;
+				Assert.True(Task.Run(() => number = MultiLanguageSupport.FormatNumber(1234567, Font("0123456789"), "N0")).Wait(5000));
+				Assert.Equal("1.234.567", number);
 			}
 			finally
 			{

@@ -177,6 +177,7 @@ namespace Vellalia.Core.Localization
                 {
                     s = s.Remove(i, 1);
                     s = s.Insert(i, ".");
+                    i++;
                 }
                 else
                 {

@@ -111,7 +111,7 @@ namespace Vellalia.Core.Particles
 
 		public override void LoadContent(ContentManager content)
 		{
-			this.textureParticle = content.Load<Texture2D>("Textures/particle");
+			this.textureParticle = content.Load<Texture2D>(ParticleTextureName);
 			this.textureParticleGlow = content.Load<Texture2D>("Textures/particleglow");
 		}
 

@@ -28,6 +28,7 @@ namespace Vellalia.Core.Particles
 		{
 			this.texture = texture;
 			this.drawPosition = position;
+			this.delay = delay;
 			this.animation.Start(TimeSpan.FromMilliseconds(800), 1);
 		}
 		

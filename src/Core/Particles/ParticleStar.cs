@@ -40,7 +40,6 @@ namespace Vellalia.Core.Particles
 			this.state = 0;
 			this.enabled = true;
 			this.delta = TimeSpan.Zero;
-			this.Speed = 4.0f;
 			this.rot = 0;
 		}
 		

@@ -34,7 +34,7 @@ namespace Vellalia.Core.Particles
 			
 			for (int i = 0; i < count; i++)
 			{
-				this.AddParticle(texture, center, angle, TimeSpan.FromMilliseconds(560), 2.3f);
+				this.AddParticle(texture, center, angle, TimeSpan.FromMilliseconds(560), 4.0f);
 				angle += part;
 			}
 			

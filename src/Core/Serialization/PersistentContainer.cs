@@ -84,7 +84,8 @@ namespace Vellalia.Core.Serialization
 
 		public TimeSpan AsTimeSpan(string name)
 		{
-			TimeSpan result = TimeSpan.Parse(AsString(name));
+			TimeSpan result = TimeSpan.Zero;
+			TimeSpan.TryParse(AsString(name), out result);
 			return result;
 		}
 
@@ -98,9 +99,9 @@ namespace Vellalia.Core.Serialization
 				{
 					return ts;
 				}
-				return TimeSpan.Zero;
+				return def;
 			}
-			return TimeSpan.Zero;
+			return def;
 		}
 
 		public void AsTimeSpan(string name, TimeSpan value)

@@ -106,10 +106,16 @@ namespace Vellalia.Core.Sound
 		}
 
 		/// <summary>
-		/// Brings the music back to full volume.
+		/// Resumes paused music and brings it back to full volume.
 		/// </summary>
 		public void FadeInSong(TimeSpan time)
 		{
+			lock (this)
+			{
+				foreach (SoundEffectInstance instance in playingMusic.Values)
+					if (instance.State == SoundState.Paused)
+						instance.Resume();
+			}
 			StartFade(1.0f, time, false, false);
 		}
 

@@ -20,7 +20,7 @@ namespace Vellalia.Core.Timer
 
 		public void Start(TimeSpan duration)
 		{
-			if (!enabled)
+			if (!enabled || finished)
 			{
 				delta = 0;
 				this.duration = duration;

@@ -68,7 +68,7 @@ namespace Vellalia.Core.Timer
 		public void ResetState()
 		{
 			enabled = false;
-			neverStarted = false;
+			neverStarted = true;
 			this.Finished = false;
 		}
 

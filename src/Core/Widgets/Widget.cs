@@ -269,6 +269,7 @@ namespace Vellalia.Core.Widgets
 			else if (this.exitFlag)
 			if (!this.exitFade)
 			{
+				this.exitFlag = false;
 				this.DoAfterOutTransition();
 				this.DoDoneWidget();
 				this.DoExitWidget();

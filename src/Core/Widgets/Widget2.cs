@@ -313,7 +313,12 @@ namespace Vellalia.Core.Widgets
 		{
 			this.exitFlag = true;
 			this.removeOnExit = remove;
-			this.FadeOutTransition(TimeSpan.Zero);
+			Widget2Transition trans = new Widget2FadeTransition();
+			trans.TransitionDirection = -1;
+			if (this.Visible)
+				this.ExecuteOutTransition(trans);
+			else
+				this.TransitionFinished(trans);
 		}
 		
 		public void ExitWidget(bool remove, Widget2Transition transition)

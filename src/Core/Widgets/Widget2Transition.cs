@@ -38,14 +38,14 @@ namespace Vellalia.Core.Widgets {
             float deltaT;
 
             if (TransitionTime == TimeSpan.Zero)
-                deltaT = TransitionDirection > 0 ? 0 : 1;
+                deltaT = 1;
             else
                 deltaT = (float)(gameTime.ElapsedGameTime.TotalMilliseconds / TransitionTime.TotalMilliseconds);
 
             transitionPosition += deltaT * TransitionDirection;
 
             if ((TransitionDirection < 0 && transitionPosition <= 0) || (TransitionDirection > 0 && transitionPosition >= 1)) {
-                transitionPosition = TransitionDirection > 0 ? 1 : -1;
+                transitionPosition = TransitionDirection > 0 ? 1 : 0;
                 DoUpdateTransition(gameTime);
                 return false;
             }
