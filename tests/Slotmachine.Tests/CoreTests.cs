@@ -4,6 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Vellalia.Core.Localization;
 using Vellalia.Core.Particles;
@@ -11,10 +12,14 @@ using Vellalia.Core.RNG;
 using Vellalia.Core.Serialization;
 using Vellalia.Core.SpriteBatchExt;
 using Vellalia.Core.Timer;
+using Vellalia.Core.UI;
 using Vellalia.Core.Widgets;
 using Vellalia.UI;
 using Vellalia.UI.Menu;
 using Xunit;
+using CheckBox = Vellalia.Core.UI2.CheckBox;
+using TextHelper = Vellalia.Core.UI.TextHelper;
+using TextHelper2 = Vellalia.Core.UI2.TextHelper;
 
 namespace Slotmachine.Tests
 {
@@ -92,6 +97,94 @@ namespace Slotmachine.Tests
 			Assert.Equal(TimeSpan.FromSeconds(30), values.AsTimeSpanDef("Wait", TimeSpan.FromSeconds(30)));
 			values.AsString("Wait", "soon");
 			Assert.Equal(TimeSpan.FromSeconds(30), values.AsTimeSpanDef("Wait", TimeSpan.FromSeconds(30)));
+		}
+
+		[Fact]
+		public void TextsMeasureTheirLinesAndWrapAtTheirLength()
+		{
+			Assert.Equal(new Vector2(30, 50), TextHelper.MeasureString(new[] { "a", "abc" }, 10, Font("abc")));
+
+			Assert.Equal(new[] { "short " }, TextHelper2.textWrap("short", 10));
+			string[] lines = TextHelper2.textWrap("aaaa bbbb cccc dddd eeee ffff", 10);
+			Assert.All(lines, line => Assert.True(line.Length <= 10, line));
+			Assert.Equal("aaaa bbbb cccc dddd eeee ffff", string.Concat(lines).Trim());
+		}
+
+		// the box of the pixels that a drawing covers
+		static Rectangle Drawn(TestGame game, Action<SpriteBatch> draw)
+		{
+			GraphicsDevice device = game.GraphicsDevice;
+			using (RenderTarget2D target = new RenderTarget2D(device, 640, 384))
+			using (SpriteBatch batch = new SpriteBatch(device))
+			{
+				RenderTargetBinding[] bound = device.GetRenderTargets();
+				device.SetRenderTarget(target);
+				device.Clear(Color.Transparent);
+				batch.Begin();
+				draw(batch);
+				batch.End();
+				device.SetRenderTargets(bound);
+				Color[] pixels = new Color[640 * 384];
+				target.GetData(pixels);
+				int[] drawn = Enumerable.Range(0, pixels.Length).Where(i => pixels[i].A > 0).ToArray();
+				int left = drawn.Min(i => i % 640), top = drawn.Min(i => i / 640);
+				return new Rectangle(left, top, drawn.Max(i => i % 640) + 1 - left, drawn.Max(i => i / 640) + 1 - top);
+			}
+		}
+
+		[Fact]
+		public void TextsDrawAtTheirAlignedPlaceAtAnyScale()
+		{
+			TestGame.Play(game =>
+			{
+				ContentManager content = game.Manager.ContentByName("default");
+				SpriteFont font = content.Load<SpriteFont>("Menu/fontMenu");
+				Vector2 p = new Vector2(400, 100);
+				foreach (float scale in new[] { 1f, 2f })
+				{
+					int right = Drawn(game, b => TextHelper.DrawText(b, font, "WM", p, Vellalia.Core.UI.TextAlignment.taRight, scale, Color.White)).Right;
+					Assert.InRange(right, 388, 400);
+					Assert.Equal(right, Drawn(game, b => TextHelper.DrawLine(b, font, "WM", ref p, Vellalia.Core.UI.TextAlignment.taRight, scale, Color.White, 0)).Right);
+					Assert.Equal(right, Drawn(game, b => TextHelper2.DrawText(b, font, "WM", p, Vellalia.Core.UI2.TextAlignment.taRight, scale, Color.White)).Right);
+					Assert.Equal(right, Drawn(game, b => TextHelper2.DrawLine(b, font, "WM", ref p, Vellalia.Core.UI2.TextAlignment.taRight, scale, Color.White, 0)).Right);
+				}
+
+				// lines a font's line apart at the scale
+				int one = Drawn(game, b => TextHelper2.DrawTextMultiline(b, font, new[] { "W" }, 0, p, Vellalia.Core.UI2.TextAlignment.taLeft, 2, Color.White)).Bottom;
+				int two = Drawn(game, b => TextHelper2.DrawTextMultiline(b, font, new[] { "W", "W" }, 0, p, Vellalia.Core.UI2.TextAlignment.taLeft, 2, Color.White)).Bottom;
+				Assert.Equal(font.LineSpacing * 2, two - one);
+
+				// a score moved after its content loaded draws at its new place
+				ScoreText score = new ScoreText(game.Manager, null, "FontWhite");
+				score.Position = new Vector2(200, 100);
+				score.LoadContent(content);
+				score.Text = "123";
+				int left = Drawn(game, score.DrawTo).Left;
+				score.X = 300;
+				Assert.Equal(left + 100, Drawn(game, score.DrawTo).Left);
+			});
+		}
+
+		[Fact]
+		public void WidgetsLeaveTheTexturesTheyShareAndTakeACaptionBeforeTheirContent()
+		{
+			TestGame.Play(game =>
+			{
+				ContentManager content = game.Manager.ContentByName("default");
+				CheckButton check = new CheckButton(game.Manager, null, "Menu/chkBtnMenu");
+				check.LoadContent(content);
+				check.UnLoadContent();
+				Assert.False(content.Load<Texture2D>("Menu/chkBtnMenu").IsDisposed);
+				ScoreText score = new ScoreText(game.Manager, null, "FontWhite");
+				score.LoadContent(content);
+				score.UnLoadContent();
+				Assert.False(content.Load<Texture2D>("FontWhiteL").IsDisposed);
+
+				MultiLanguageSupport.Initialize();
+				CheckBox box = new CheckBox(game.Manager, null, "Menu/chkBtnMenu");
+				box.Caption = "menu_on";
+				box.TopLeft = new Vector2(10, 10);
+			});
 		}
 
 		[Fact]

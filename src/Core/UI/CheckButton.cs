@@ -111,10 +111,6 @@ namespace Vellalia.Core.UI
         }
         public override void UnLoadContent()
         {
-            if(texture != null && !texture.IsDisposed)
-            {
-                texture.Dispose();
-            }
             texture = null;
             base.UnLoadContent();
         }

@@ -52,18 +52,19 @@ namespace Vellalia.Core.UI
                 if (position != value)
                 {
                     position = value;
+                    UpdateTextPosition();
                 }
             }
         }
         public float X
         {
             get { return position.X; }
-            set { position.X = value; }
+            set { position.X = value; UpdateTextPosition(); }
         }
         public float Y
         {
             get { return position.Y; }
-            set { position.Y = value; }
+            set { position.Y = value; UpdateTextPosition(); }
         }
         
         private Color textColor = new Color(255, 255, 0);
@@ -141,16 +142,7 @@ namespace Vellalia.Core.UI
         }
         public override void UnLoadContent()
         {
-            if(fontS != null && !fontS.IsDisposed)
-            {
-                fontS.Dispose();
-            }
             fontS = null;
-
-            if (fontL != null && !fontL.IsDisposed)
-            {
-                fontL.Dispose();
-            }
             fontL = null;
             isLoaded = false;
             base.UnLoadContent();
@@ -233,12 +225,12 @@ namespace Vellalia.Core.UI
             {
                 case TextAlignment.taLeft:
                     {
-                        position = new Vector2(position.X, position.Y - fontDimL.Y);
+                        position = new Vector2(position.X, position.Y - fontDimL.Y * Scale);
                         break;
                     }
                 case TextAlignment.taRight:
                     {
-                        position = new Vector2(position.X - dim.X, position.Y - fontDimL.Y);
+                        position = new Vector2(position.X - dim.X, position.Y - fontDimL.Y * Scale);
                         break;
                     }
                 case TextAlignment.taCenter:

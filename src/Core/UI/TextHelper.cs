@@ -19,7 +19,7 @@ namespace Vellalia.Core.UI {
         /// <param name="scale">The scale size of the font</param>
         /// <param name="color">The color of the text</param>
         public static void DrawText(SpriteBatch batch, SpriteFont font, string text, Vector2 position, TextAlignment alignment, float scale, Color color) {
-            var size = font.MeasureString(text) * scale;
+            var size = font.MeasureString(text);
 
             var origin = new Vector2(0, (int)(size.Y / 2));
 
@@ -49,7 +49,7 @@ namespace Vellalia.Core.UI {
         /// <param name="scale">The scale size of the font</param>
         /// <param name="color">The color of the text</param>
         public static void DrawLine(SpriteBatch batch, SpriteFont font, string text, ref Vector2 position, TextAlignment alignment, float scale, Color color, int lineOffset) {
-            var size = font.MeasureString(text) * scale;
+            var size = font.MeasureString(text);
 
             var origin = new Vector2(0, (int)(size.Y / 2));
 
@@ -125,9 +125,8 @@ namespace Vellalia.Core.UI {
                 var size = font.MeasureString(text[i]);
 
                 if (size.X > max.X)
-                    max.X += size.X;
-                if (size.Y > max.Y)
-                    max.Y += size.Y;
+                    max.X = size.X;
+                max.Y += size.Y;
 
                 if (i != text.GetUpperBound(0))
                     max.Y += lineSpace;

@@ -37,9 +37,9 @@ namespace Vellalia.Core.UI2
         {
             get
             {
-                if (Caption != "")
+                if (Caption != "" && font != null)
                 {
-                    Vector2 sizeCaption = font.MeasureString(Caption);
+                    Vector2 sizeCaption = font.MeasureString(Caption) * FontScale;
                     return new Rectangle((int)Position.X, (int)Position.Y, this.Width + (int)sizeCaption.X, this.Height);
                 }
                 else
@@ -76,7 +76,7 @@ namespace Vellalia.Core.UI2
         {
             get
             {
-                return Width + (int)font.MeasureString(this.caption).X;
+                return Width + (font != null ? (int)font.MeasureString(this.caption).X : 0);
             }
         }
 
@@ -228,7 +228,7 @@ namespace Vellalia.Core.UI2
 
         public override void Update(GameTime gameTime)
         {
-            if (textNeedUpdate)
+            if (textNeedUpdate && font != null)
             {
                 CalculateTextPosition();
                 textNeedUpdate = false;
@@ -239,7 +239,7 @@ namespace Vellalia.Core.UI2
 
         protected override void PositionChanged()
         {
-            if (Caption != "")
+            if (Caption != "" && font != null)
                 CalculateTextPosition();
 
             base.PositionChanged();

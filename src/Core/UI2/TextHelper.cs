@@ -14,7 +14,7 @@ namespace Vellalia.Core.UI2
 	{
 		public static void DrawText(SpriteBatch batch, SpriteFont font, String text, Vector2 position, TextAlignment alignment, float scale, Color color)
 		{
-			Vector2 textDimension = font.MeasureString(text) * scale;
+			Vector2 textDimension = font.MeasureString(text);
 			Vector2 off = new Vector2(0, (int)(textDimension.Y / 2.0f));
 
 			switch (alignment)
@@ -37,7 +37,7 @@ namespace Vellalia.Core.UI2
 		public static void DrawLine(SpriteBatch batch, SpriteFont font, String text, ref Vector2 position,
 					TextAlignment alignment, float scale, Color color, int lineOffset)
 		{
-			var textDimension = font.MeasureString(text) * scale;
+			var textDimension = font.MeasureString(text);
 			var off = new Vector2(0, (int)(textDimension.Y / 2.0f));
 
 			switch (alignment)
@@ -82,7 +82,7 @@ namespace Vellalia.Core.UI2
 			foreach (var line in text)
 			{
 				DrawTextEx(batch, font, line, new Vector2(position.X, position.Y + offset), alignment, scale, color);
-				var lineDimension = font.MeasureString(line) * scale;
+				var lineDimension = font.MeasureString(line);
 				if (lineSpace <= 0)
 					lineSpace = (int)lineDimension.Y;
 
@@ -298,11 +298,11 @@ namespace Vellalia.Core.UI2
 
 			while(true)
 			{
-				if ((sText.Substring(0, maxLen + b).EndsWith(" ")) || (sText.Length < maxLen + b))
+				if ((sText.Length < maxLen + b) || (sText.Substring(0, maxLen + b).EndsWith(" ")))
 				{
 					if (sText.Length < maxLen + b) 
 					{
-						strModifiedString += sText;
+						break;
 					}
 					else 
 					{
@@ -318,7 +318,7 @@ namespace Vellalia.Core.UI2
 				{
 					boolForce = false;
 					b = 0;
-					if (sText.Length < 40)
+					if (sText.Length < maxLen)
 						break;
 				}
 			}
