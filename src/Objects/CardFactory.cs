@@ -19,11 +19,7 @@ namespace Vellalia.Objects
         {
             for (int i = 0; i < items.Count; i++)
             {
-                int j = CasinoRNG.GetNumber(0, 52);
-                while (j == i)
-                {
-                    j = CasinoRNG.GetNumber(0, 52);
-                }
+                int j = CasinoRNG.GetNumber(i, 52);
 
                 Card c = items[i];
                 Card c2 = items[j];

@@ -358,7 +358,7 @@ namespace Vellalia.Objects
 				case DialogBoxType.FeatureStart:
 				case DialogBoxType.FeatureRetrigger:
 				{
-					args.CanClose = this.btnPressed;
+					args.CanClose = args.CanClose && this.btnPressed;
 					break;
 				}
 			}

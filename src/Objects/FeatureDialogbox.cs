@@ -280,7 +280,7 @@ namespace Vellalia.Objects
 					w -= 5;
 
 				if ((i + 1 < s.Length) && (s[i+1] == '1') && (c != '1'))
-					w -= 3;
+					w -= 5;
 			}
 			
 			return w;

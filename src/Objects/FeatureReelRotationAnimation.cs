@@ -40,7 +40,7 @@ namespace Vellalia.Objects
                     rotate = MathHelper.SmoothStep(0, 90, midRotate.Position);
                     float scaleOffset = MathHelper.Lerp(0, _scaleOffset, midRotate.Position);
                     matrix = Microsoft.Xna.Framework.Matrix.CreateScale(new Microsoft.Xna.Framework.Vector3(1, -1, 1)) * Microsoft.Xna.Framework.Matrix.CreateScale(0.5178f) * Microsoft.Xna.Framework.Matrix.CreateRotationY(MathHelper.ToRadians(-rotate)) *
-                        Microsoft.Xna.Framework.Matrix.CreateTranslation(new Vector3(0, -_yOffset, -_scale-_scaleOffset));
+                        Microsoft.Xna.Framework.Matrix.CreateTranslation(new Vector3(0, -_yOffset, -_scale-scaleOffset));
                     if (!midRotate.Enabled)
                     {
                         matrix = Microsoft.Xna.Framework.Matrix.CreateScale(new Microsoft.Xna.Framework.Vector3(1, -1, 1)) * Microsoft.Xna.Framework.Matrix.CreateScale(0.5178f) * Microsoft.Xna.Framework.Matrix.CreateRotationY(MathHelper.ToRadians(-90)) *

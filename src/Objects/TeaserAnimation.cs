@@ -88,11 +88,11 @@ namespace Vellalia.Objects
 
                     if (state == 0)
                     {
-                        spriteBatch.Draw(texture, drawPosition, r, Color.White);
+                        spriteBatch.Draw(texture, drawPosition, r, fadeColor);
                     }
                     else
                     {
-                        spriteBatch.Draw(texture, drawPosition, r, Color.White * animation.Position);
+                        spriteBatch.Draw(texture, drawPosition, r, fadeColor * animation.Position);
                     }
                 }
                 finally
@@ -119,11 +119,11 @@ namespace Vellalia.Objects
                 {
                     if (state == 0)
                     {
-                        spriteBatch.Draw(texture, drawPosition, null, Color.White);
+                        spriteBatch.Draw(texture, drawPosition, null, fadeColor);
                     }
                     else
                     {
-                        spriteBatch.Draw(texture, drawPosition, null, Color.White * animation.Position);
+                        spriteBatch.Draw(texture, drawPosition, null, fadeColor * animation.Position);
                     }
                 }
                 finally

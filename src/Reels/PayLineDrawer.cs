@@ -549,7 +549,7 @@ namespace Vellalia.Reels
 
 		protected void SwitchState(int line, bool value)
 		{
-			disabled[PosIndexMap[line - 1]] = !value;
+			disabled[line - 1] = !value;
 		}
 
 		public void SwitchState(int line)

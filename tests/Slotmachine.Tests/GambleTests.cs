@@ -98,6 +98,10 @@ namespace Slotmachine.Tests
 			foreach (CardType type in Enum.GetValues(typeof(CardType)))
 				Assert.Equal(13, cards.Count(c => c.Type == type));
 			Assert.NotEqual(cards.Select(c => c.Type).OrderBy(t => t), cards.Select(c => c.Type));
+
+			// every suit as likely on top: a shuffle that never leaves a card in place puts the deck's first suit there more often
+			int herz = Enumerable.Range(0, 4000).Count(i => new CardFactory().GetCards()[0].Type == CardType.Herz);
+			Assert.InRange(herz, 880, 1120);
 		}
 
 		[Fact]

@@ -1,12 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Microsoft.Xna.Framework;
 using Vellalia;
 using Vellalia.Core.Info;
 using Vellalia.Core.Logic;
 using Vellalia.Core.Store;
 using Vellalia.GameScreens;
 using Vellalia.Logic;
+using Vellalia.UI.Menu;
 using Xunit;
 
 namespace Slotmachine.Tests
@@ -427,6 +429,10 @@ namespace Slotmachine.Tests
 			game.Tap(766, 368);
 			Assert.True(game.Manager.SoundManager.SoundOn);
 			yield return null;
+			// right of the switch, where its other half is not drawn
+			game.Tap(900, 368);
+			Assert.True(game.Manager.SoundManager.SoundOn);
+			yield return null;
 			game.Tap(100, 100);
 			yield return () => screen.Idle;
 		}
@@ -452,6 +458,24 @@ namespace Slotmachine.Tests
 			Assert.True(screen.notifier.Visible);
 			yield return () => ServerAccount.Unlocked == GameScreen.UnlockLines && ServerAccount.Credits == 1000;
 			yield return () => screen.Idle;
+		}
+
+		[Fact]
+		public void ButtonDrawnAtHalfItsSizeTakesTapsOnlyThere()
+		{
+			TestGame.Play(game =>
+			{
+				MenuButton button = new MenuButton(game.Manager, null, "Menu/en/btnUnlock");
+				button.TopLeft = new Vector2(100, 100);
+				button.LoadContent(game.Manager.ContentByName("default"));
+				int clicks = 0;
+				button.OnClick += (s, e) => clicks++;
+				button.Scale = 0.5f;
+				TestGame.Tap(button, 100 + button.Width * 9 / 10, 100 + button.Height / 2);
+				Assert.Equal(0, clicks);
+				TestGame.Tap(button, 100 + button.Width / 2, 100 + button.Height / 2);
+				Assert.Equal(1, clicks);
+			});
 		}
 
 		[Fact]

@@ -27,7 +27,7 @@ namespace Vellalia.UI.Menu
 
         public Rectangle Bounds
         {
-            get { return new Rectangle((int)this.Position.X, (int)this.Position.Y, this.Width, this.Height); }
+            get { return new Rectangle((int)this.Position.X, (int)this.Position.Y, (int)(this.Width * this.Scale), (int)(this.Height * this.Scale)); }
         }
 
         public bool Enabled

@@ -25,7 +25,7 @@ namespace Vellalia.UI.Menu
         {
             get
             {
-                return new Rectangle((int)this.Position.X, (int)this.Position.Y, this.Width, this.Height);
+                return new Rectangle((int)this.Position.X, (int)this.Position.Y, (int)(SourceRect.Width * this.Scale), (int)(this.Height * this.Scale));
             }
         }
 

@@ -15,8 +15,8 @@ namespace Vellalia.UI.Menu
 {
     class MenuDialog : Widget2
     {
-        static internal int callstate = -1;
-        static internal Vector2 showExParam = Vector2.Zero;
+        internal int callstate = -1;
+        internal Vector2 showExParam = Vector2.Zero;
         IWidget savedFocus;
         Texture2D textureBackground;
         Texture2D textureCloseButton;
@@ -223,9 +223,10 @@ namespace Vellalia.UI.Menu
 
         protected override void DoHandleInput(TouchCollection touchState, List<GestureSample> gestures)
         {
-            if (GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
+            if (canClose && GamePad.GetState(PlayerIndex.One).Buttons.Back == ButtonState.Pressed)
             {
                 Close();
+                return;
             }
             if (canClose)
             {
@@ -243,7 +244,7 @@ namespace Vellalia.UI.Menu
                     }
                 }
             }
-            if (gestures.Count>0)
+            if (canClose && gestures.Count>0)
             {
                 GestureSample gs = gestures[0];
                 if (gs.GestureType == GestureType.Tap)
@@ -260,7 +261,7 @@ namespace Vellalia.UI.Menu
         protected bool IntersectWithCloseButton(Vector2 position)
         {
             Rectangle posRect = new Rectangle((int)position.X - 1, (int)position.Y - 1, 2, 2);
-            Vector2 cpos = Position + new Vector2(Width - (22 + textureCloseButton.Width), 18);
+            Vector2 cpos = Position + new Vector2(Width - (22 + textureCloseButton.Width), 18) * Scale;
             Rectangle cbounds = new Rectangle((int)cpos.X, (int)cpos.Y, textureCloseButton.Width, textureCloseButton.Height);
             cbounds.Inflate(20, 20);
             return cbounds.Intersects(posRect);
