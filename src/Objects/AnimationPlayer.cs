@@ -56,9 +56,9 @@ namespace Vellalia.Objects
 		{
 			List<SlotSymbol> symList = new List<SlotSymbol>();
 			lines.ToAnimationList(symList, slotmachine);
-			foreach (SlotSymbol a in symList)
+			foreach (SlotSymbol symbol in symList)
 			{
-				AddAnimation(a);
+				AddAnimation(symbol);
 			}
 		}
 		

@@ -331,10 +331,10 @@ namespace Vellalia.Objects
 		{
 			if (this.Visible)
 			{
-				bool CanClose = this.DoCanClose();
-                if (CanClose)
+				bool canClose = this.DoCanClose();
+                if (canClose)
 					this.HideMessageBox(slide);
-				return CanClose;
+				return canClose;
 			}
 			return false;
 		}

@@ -289,20 +289,20 @@ namespace Vellalia.Objects
 		protected void RenderCharacter(SpriteBatch batch, Vector2 p, int spacing, string s)
 		{
 			int w = CharacterLength(s, spacing);
-			Vector2 temp = new Vector2(p.X - w / 2, p.Y);
+			Vector2 charPosition = new Vector2(p.X - w / 2, p.Y);
 			char[] chars = s.ToCharArray();
 			
 			for (int i = 0; i < s.Length; i++)
 			{
 				char c = chars[i];
-				batch.Draw(textureFont, temp, CharacterRect(Convert.ToInt32(c.ToString())), FadeColor);
+				batch.Draw(textureFont, charPosition, CharacterRect(Convert.ToInt32(c.ToString())), FadeColor);
 
-				temp.X += 71 + spacing;
+				charPosition.X += 71 + spacing;
 				if (c == '1')
-					temp.X -= 5;
+					charPosition.X -= 5;
 				else
 				if ((i + 1 < s.Length) && (s[i+1] == '1') && (c != '1'))
-					temp.X -= 5;
+					charPosition.X -= 5;
 			}
 		}
 

@@ -51,9 +51,9 @@ namespace Vellalia.Objects
 				{
 					for (int j = 0; j < 3; j++)
 					{
-						SlotAnimation localSlotAnimation1 = animations[i, j];
-						if ((localSlotAnimation1 == null) || (!localSlotAnimation1.Enabled) || !(localSlotAnimation1 is SymbolWinAnimation)) continue;
-						((SymbolWinAnimation)localSlotAnimation1).DrawBlank(spriteBatch, drawPositions[i, j], true);
+						SlotAnimation animation = animations[i, j];
+						if ((animation == null) || (!animation.Enabled) || !(animation is SymbolWinAnimation)) continue;
+						((SymbolWinAnimation)animation).DrawBlank(spriteBatch, drawPositions[i, j], true);
 					} 
 				} 
 	
@@ -62,12 +62,11 @@ namespace Vellalia.Objects
 					for (int j = 0; j < 3; j++)
 					{
 					    int intersect = slotmachine.ScatterIntersects(i, j);
-						SlotAnimation localSlotAnimation2 = animations[i, j];
-						if ((localSlotAnimation2 == null) || (!localSlotAnimation2.Enabled)) continue;
-						Vector2 localVector = drawPositions[i, j];
-						if (((localSlotAnimation2 is SymbolWinAnimation)) && (!slotmachine.IsCurrentWinline(j, i)))
+						SlotAnimation animation = animations[i, j];
+						if ((animation == null) || (!animation.Enabled)) continue;
+						if (((animation is SymbolWinAnimation)) && (!slotmachine.IsCurrentWinline(j, i)))
 						{
-							((SymbolWinAnimation)localSlotAnimation2).Draw(spriteBatch, localVector, null, null, intersect, true);
+							((SymbolWinAnimation)animation).Draw(spriteBatch, drawPositions[i, j], null, null, intersect, true);
 						}
  
 					} 
@@ -78,12 +77,11 @@ namespace Vellalia.Objects
 					for (int j = 0; j < 3; j++)
 					{
 					    int intersect = slotmachine.ScatterIntersects(i, j);
-						SlotAnimation localSlotAnimation3 = animations[i, j];
-						if ((localSlotAnimation3 == null) || (!localSlotAnimation3.Enabled) || (!(localSlotAnimation3 is SymbolWinAnimation))) continue;
+						SlotAnimation animation = animations[i, j];
+						if ((animation == null) || (!animation.Enabled) || (!(animation is SymbolWinAnimation))) continue;
 						if (slotmachine.IsCurrentWinline(j, i))
 						{
-							Vector2 localVector = drawPositions[i, j];
-							((SymbolWinAnimation)localSlotAnimation3).Draw(spriteBatch, localVector, slotmachine.WinLineEffect, slotmachine.TranslateAnimation, intersect, true);
+							((SymbolWinAnimation)animation).Draw(spriteBatch, drawPositions[i, j], slotmachine.WinLineEffect, slotmachine.TranslateAnimation, intersect, true);
 						} 
 					}
 				}
@@ -98,12 +96,11 @@ namespace Vellalia.Objects
 				{
     				for (int j = 0; j < 3; j++)
     				{
-    					SlotAnimation localObject = animations[i, j];
-    					if ((localObject == null) || (!localObject.Enabled)) continue;
-    					Vector2 localVector = drawPositions[i, j];
-    					if ((localObject is SymbolScatterWinAnimation))
+    					SlotAnimation animation = animations[i, j];
+    					if ((animation == null) || (!animation.Enabled)) continue;
+    					if ((animation is SymbolScatterWinAnimation))
     					{
-    						((SymbolScatterWinAnimation)localObject).Draw(spriteBatch, localVector, stencil);
+    						((SymbolScatterWinAnimation)animation).Draw(spriteBatch, drawPositions[i, j], stencil);
     					}
     				} 
     			}
@@ -121,10 +118,9 @@ namespace Vellalia.Objects
 					{
 						for (int j = 0; j < 3; j++)
 						{
-							SlotAnimation localObject = animationsOverlay[i, j];
-							if ((localObject == null) || (!localObject.Enabled)) continue;
-							Vector2 localVector = drawPositions[i, j];
-							localObject.Draw(spriteBatch, localVector, false);
+							SlotAnimation animation = animationsOverlay[i, j];
+							if ((animation == null) || (!animation.Enabled)) continue;
+							animation.Draw(spriteBatch, drawPositions[i, j], false);
 						} 
 					}
 				}
@@ -157,7 +153,7 @@ namespace Vellalia.Objects
 		
 		public void Animate(PayLine winLine, bool feature)
 		{
-			int num1 = 0;
+			int symbolIndex = 0;
 			int[,] map = new int[5, 3];
 			winLine.ToSlotMap(ref map, true, feature);
 			for (int i = map.GetLowerBound(0); i <= map.GetUpperBound(0); i++)
@@ -166,16 +162,16 @@ namespace Vellalia.Objects
 				{
 					if ((map[i, j] != 0) && (map[i, j] != -2))
 					{
-						Animate(i, j, winLine.Symbol(num1), false, map[i, j] > 1);
+						Animate(i, j, winLine.Symbol(symbolIndex), false, map[i, j] > 1);
 						slotLines[i].SetAnimation(j, true);
 						if (winLine.Line < 11)
 						{
-							num1++;
+							symbolIndex++;
 						}
 					}
 					if (winLine.Line == 11)
 					{
-						num1++;
+						symbolIndex++;
 					}
 				}
 			}
@@ -187,10 +183,10 @@ namespace Vellalia.Objects
 			{
 				for (int j = 0; j < 3; j++)
 				{
-					SlotAnimation localObject = animations[i, j];
-					if (localObject != null) localObject.Enabled = false;
-					localObject = animationsOverlay[i, j];
-					if (localObject != null) localObject.Enabled = false;
+					SlotAnimation animation = animations[i, j];
+					if (animation != null) animation.Enabled = false;
+					animation = animationsOverlay[i, j];
+					if (animation != null) animation.Enabled = false;
 				}
 			}
 		}
@@ -203,8 +199,8 @@ namespace Vellalia.Objects
 				{
 					if (!SlotInfo.IsScatter((SlotSymbol)slotmachine.StopValues.GetValues(i, j)))
 					{
-						SlotAnimation localObject = animations[i, j];
-						if (localObject != null) localObject.Enabled = false;
+						SlotAnimation animation = animations[i, j];
+						if (animation != null) animation.Enabled = false;
 					}
 				}
 			}
@@ -217,16 +213,16 @@ namespace Vellalia.Objects
 			{
 				for (int j = 0; j < 3; j++)
 				{
-					SlotAnimation localObject = animations[i, j];
-					if (localObject != null)
+					SlotAnimation animation = animations[i, j];
+					if (animation != null)
 					{
-						localObject.Enabled    = false;
+						animation.Enabled    = false;
 						animations[i, j] = null;
 					}
-					localObject = animationsOverlay[i, j];
-					if (localObject != null)
+					animation = animationsOverlay[i, j];
+					if (animation != null)
 					{
-						localObject.Enabled            = false;
+						animation.Enabled            = false;
 						animationsOverlay[i, j] = null;
 					}
 				}
@@ -240,8 +236,7 @@ namespace Vellalia.Objects
 				Vector2 drawPos = new Vector2(slotLines[i].SlotX, slotLines[i].SlotY(0));
 				for (int j = 0; j < 3; j++)
 				{
-					ref Vector2 local = ref drawPositions[i, j];
-					local = drawPos;
+					drawPositions[i, j] = drawPos;
 					drawPos.Y += ReelInfo.Height;
 				}
 			}

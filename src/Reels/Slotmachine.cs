@@ -798,17 +798,17 @@ namespace Vellalia.Reels
 
         protected void InitLines()
         {
-            int start_x = 41;
-            int start_y = 76;
+            int start_y = 41;
+            int start_x = 76;
              
             for (int i = 0; i < 5; i++)
             {
                 SlotLine sl = new SlotLine(manager, this, i);
-                sl.Position = new Vector2(start_y, start_x);
+                sl.Position = new Vector2(start_x, start_y);
                 sl.Visible = false;
                 sl.OnStop += new EventHandler(DoOnSlotStop);
                 slotLines.Add(sl);
-                start_y += ReelInfo.Width + 4;
+                start_x += ReelInfo.Width + 4;
             }
         }
 

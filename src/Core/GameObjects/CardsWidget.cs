@@ -45,11 +45,11 @@ namespace Vellalia.Core.GameObjects
 		protected void InitCards()
 		{
 			int left = 397;
-			int right = 164;
+			int top = 164;
 			
 			for(int i = this.cards.GetLowerBound(0); i <= this.cards.GetUpperBound(0); i++) {
 				this.cards[i] = new CardWidget(this.manager, this.Parent);
-				this.cards[i].TopLeft = new Vector2(left, right);
+				this.cards[i].TopLeft = new Vector2(left, top);
 				this.cards[i].Visible = false;
 				this.cards[i].Front = (i > 0);
 				

@@ -29,26 +29,26 @@ namespace Vellalia.Core.Particles
 
 		public void Start(Vector2 position, int delay, float scale, Color color)
 		{
-			ParticleConfetti system = new ParticleConfetti();
-			system.Texture = texture;
-			system.Color = color;
-			system.Scale = scale;
-			system.Position = position;
-			system.LifeTime = TimeSpan.FromSeconds(7);
-			system.Start();
-			this.items.Add(system);
+			ParticleConfetti confetti = new ParticleConfetti();
+			confetti.Texture = texture;
+			confetti.Color = color;
+			confetti.Scale = scale;
+			confetti.Position = position;
+			confetti.LifeTime = TimeSpan.FromSeconds(7);
+			confetti.Start();
+			this.items.Add(confetti);
 			
 			this.enabled = true;
 		}
 		
 		public void StartRandom()
 		{
-			Color[] textures ={ Color.Blue,Color.Yellow,Color.Red,Color.Fuchsia,Color.White,Color.Lime };
+			Color[] colors ={ Color.Blue,Color.Yellow,Color.Red,Color.Fuchsia,Color.White,Color.Lime };
 			for (int i = 0; i < 90; i++)
 			{
 				Vector2 position = new Vector2(0,-CasinoRNG.GetNumberRange(30,400));
 				position.X = CasinoRNG.GetNumberRange(0, 800);
-				this.Start(position, CasinoRNG.GetNumberRange(0,100), 1.0f, textures[CasinoRNG.GetNumberRange(0, 6)]);
+				this.Start(position, CasinoRNG.GetNumberRange(0,100), 1.0f, colors[CasinoRNG.GetNumberRange(0, 6)]);
 			}
 		}
 		public void StartRandom(Color color)
@@ -70,19 +70,19 @@ namespace Vellalia.Core.Particles
 		{
 			if (enabled)
 			{
-				List<ParticleConfetti> temp = new List<ParticleConfetti>();
+				List<ParticleConfetti> itemsToRemove = new List<ParticleConfetti>();
 				for (int i = 0; i < this.items.Count; i++)
 				{
 					if (this.items[i].Enabled)
 					{
 						this.items[i].Update(gameTime);
 						if (!this.items[i].Enabled)
-							temp.Add(this.items[i]);
+							itemsToRemove.Add(this.items[i]);
 					}
 				}
-				for (int i = 0; i < temp.Count; i++)
+				for (int i = 0; i < itemsToRemove.Count; i++)
 				{
-					this.items.Remove(temp[i]);
+					this.items.Remove(itemsToRemove[i]);
 				}
 
 				this.enabled = this.items.Count > 0;

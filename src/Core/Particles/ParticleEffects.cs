@@ -119,34 +119,34 @@ namespace Vellalia.Core.Particles
 		{
 			if (enabled)
 			{
-				List<ParticleStarSystem> temp = new List<ParticleStarSystem>();
+				List<ParticleStarSystem> itemsToRemove = new List<ParticleStarSystem>();
 				for (int i = 0; i < this.items.Count; i++)
 				{
 					if (this.items[i].Enabled)
 					{
 						this.items[i].Update(gameTime);
 						if (!this.items[i].Enabled)
-							temp.Add(this.items[i]);
+							itemsToRemove.Add(this.items[i]);
 					}
 				}
-				for (int i = 0; i < temp.Count; i++)
+				for (int i = 0; i < itemsToRemove.Count; i++)
 				{
-					this.items.Remove(temp[i]);
+					this.items.Remove(itemsToRemove[i]);
 				}
 
-				List<ParticleGlowEffect> temp1 = new List<ParticleGlowEffect>();
+				List<ParticleGlowEffect> glowsToRemove = new List<ParticleGlowEffect>();
 				for (int i = 0; i < this.glows.Count; i++)
 				{
 					if (this.glows[i].Enabled)
 					{
 						this.glows[i].Update(gameTime);
 						if (!this.glows[i].Enabled)
-							temp1.Add(this.glows[i]);
+							glowsToRemove.Add(this.glows[i]);
 					}
 				}
-				for (int i = 0; i < temp1.Count; i++)
+				for (int i = 0; i < glowsToRemove.Count; i++)
 				{
-					this.glows.Remove(temp1[i]);
+					this.glows.Remove(glowsToRemove[i]);
 				}
 
 				this.enabled = this.items.Count > 0 || this.glows.Count > 0;

@@ -70,7 +70,7 @@ namespace Vellalia.Core.Particles
 					return;
 					
 				}
-				List<ParticleStar> temp = new List<ParticleStar>();
+				List<ParticleStar> particlesToRemove = new List<ParticleStar>();
 				
 				for (int i = 0; i < particles.Count; i++)
 				{
@@ -78,12 +78,12 @@ namespace Vellalia.Core.Particles
 					{
 						this.particles[i].Update(gameTime);
 						if (!particles[i].Enabled)
-							temp.Add(particles[i]);
+							particlesToRemove.Add(particles[i]);
 					}
 				}
-				for (int i = 0; i < temp.Count; i++)
+				for (int i = 0; i < particlesToRemove.Count; i++)
 				{
-					this.particles.Remove(temp[i]);
+					this.particles.Remove(particlesToRemove[i]);
 				}
 				
 				this.enabled = particles.Count > 0;

@@ -36,7 +36,7 @@ namespace Vellalia.Core.UI
         private TimeSpan animationTime;
         private float animationPosition;
         private int animationValue;
-        private int tempValue;
+        private int startValue;
 
         internal bool isLoaded = false;
         private bool needUpdate = false;
@@ -249,7 +249,7 @@ namespace Vellalia.Core.UI
                 animation = true;
                 animationValue = Value;
                 animationTime = time;
-                Int32.TryParse(Text, out tempValue);
+                Int32.TryParse(Text, out startValue);
                 animationPosition = 0;
             }
         }
@@ -258,7 +258,7 @@ namespace Vellalia.Core.UI
             if (animation)
             {
                 animation = false;
-                Text = (tempValue + animationValue).ToString();
+                Text = (startValue + animationValue).ToString();
             }
         }
 
@@ -270,7 +270,7 @@ namespace Vellalia.Core.UI
             if (animationPosition > 1)
             {
                 animation = false;
-                Text = (tempValue + animationValue).ToString();
+                Text = (startValue + animationValue).ToString();
                 if(AllowNull && Text.Equals("0"))
                 {
                     Text = "";
@@ -280,16 +280,15 @@ namespace Vellalia.Core.UI
             {
                 animationPosition = MathHelper.Clamp(animationPosition, 0f, 1f);
                 
-                int tempResult = (int)System.Math.Round(tempValue + animationValue * animationPosition);
+                int currentValue = (int)System.Math.Round(startValue + animationValue * animationPosition);
                 
-                if (tempValue.ToString().Length > tempResult.ToString().Length)
+                if (startValue.ToString().Length > currentValue.ToString().Length)
                 {
-                    string tempResultString = tempResult.ToString().PadLeft(tempValue.ToString().Length, '¤');
-                    Text = tempResultString;
+                    Text = currentValue.ToString().PadLeft(startValue.ToString().Length, '¤');
                 }
                 else
                 {
-                    Text = tempResult.ToString();
+                    Text = currentValue.ToString();
                 }
                 if(AllowNull && Text.Equals("0"))
                 {

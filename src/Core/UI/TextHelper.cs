@@ -142,10 +142,10 @@ namespace Vellalia.Core.UI {
         }
 
         public static Vector2 MeasureString(string textLarge, string textSmall, Vector2 largeTextDimension, Vector2 smallTextDimension, int largeCharOffset, int smallCharOffset, int valuesOffset, float scale) {
-            var size1 = MeasureStringPart(textLarge, false, largeTextDimension, smallTextDimension, largeCharOffset, smallCharOffset, scale);
-            var size2 = MeasureStringPart(textSmall, true, largeTextDimension, smallTextDimension, largeCharOffset, smallCharOffset, scale);
+            var largeSize = MeasureStringPart(textLarge, false, largeTextDimension, smallTextDimension, largeCharOffset, smallCharOffset, scale);
+            var smallSize = MeasureStringPart(textSmall, true, largeTextDimension, smallTextDimension, largeCharOffset, smallCharOffset, scale);
 
-            var result = new Vector2(size1.X + size2.X, Math.Max(size1.Y, size2.Y));
+            var result = new Vector2(largeSize.X + smallSize.X, Math.Max(largeSize.Y, smallSize.Y));
 
             if (textLarge != "")
                 // add the 'break' offset if there is more than 1 value
@@ -162,11 +162,11 @@ namespace Vellalia.Core.UI {
         /// <param name="textSmall">The returned small string</param>
         /// <returns>Return true when one of the values is non-empty</returns>
         public static bool ExtractValues(string text, out string textLarge, out string textSmall) {
-            var i1 = Math.Max(0, text.Length - 2);
-            var l = Math.Min(2, text.Length);
+            var startIndex = Math.Max(0, text.Length - 2);
+            var count = Math.Min(2, text.Length);
 
-            textSmall = text.Substring(i1, l);
-            textLarge = text.Substring(0, Math.Min(i1, text.Length));
+            textSmall = text.Substring(startIndex, count);
+            textLarge = text.Substring(0, Math.Min(startIndex, text.Length));
 
             return textSmall != "" || textLarge != "";
         }

@@ -15,7 +15,7 @@ namespace Vellalia.Core.UI2
 		private TimeSpan animationTime;
 		private float animationPosition;
 		private int animationValue;
-		private int tempValue;
+		private int startValue;
 
 		public SpriteFontText(IWidgetManager manager, IWidget parent, string fontName)
 			: base(manager, parent)
@@ -30,7 +30,7 @@ namespace Vellalia.Core.UI2
 				animation = true;
 				animationValue = value;
 				animationTime = time;
-				Int32.TryParse(Text, out tempValue);
+				Int32.TryParse(Text, out startValue);
 				animationPosition = 0;
 			}
 		}
@@ -40,7 +40,7 @@ namespace Vellalia.Core.UI2
 			if (animation)
 			{
 				animation = false;
-				Text = (tempValue + animationValue).ToString();
+				Text = (startValue + animationValue).ToString();
 			}
 		}
 
@@ -52,11 +52,11 @@ namespace Vellalia.Core.UI2
 				if (animationPosition > 1)
 				{
 					animation = false;
-					Text = (tempValue + animationValue).ToString();
+					Text = (startValue + animationValue).ToString();
 				}
 				else
 				{
-					Text = ((int)Math.Round(tempValue + animationValue * animationPosition)).ToString();
+					Text = ((int)Math.Round(startValue + animationValue * animationPosition)).ToString();
 				}
 			}
 			base.DoUpdate(gameTime);

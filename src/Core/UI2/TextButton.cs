@@ -159,7 +159,7 @@ namespace Vellalia.Core.UI2
 		{
 			if ((this.Enabled) && (texture != null))
 			{
-				var allowKeyDown = false;
+				var clicked = false;
 				Vector2 pos = Vector2.Zero;
 
 				foreach (var touch in touchState)
@@ -189,12 +189,12 @@ namespace Vellalia.Core.UI2
 					var gesture = gestures[0];
 					if (gesture.GestureType == GestureType.Tap)
 					{
-						allowKeyDown = true;
+						clicked = true;
 						pos = SpriteBatchExt.SpriteBatchExtension.Transform(gestures[0].Position);
 					}
 				}
 
-				if (allowKeyDown)
+				if (clicked)
 				{
 					if ((!isKeyDown) && (IntersectWith(pos)))
 					{

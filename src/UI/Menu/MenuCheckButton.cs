@@ -165,29 +165,28 @@ namespace Vellalia.UI.Menu
 
         protected void DrawCaption(SpriteBatch batch, Color color)
         {
-            Vector2 ft;
+            Vector2 textPosition;
             if (Checked)
             {
-                ft = new Vector2(Position.X + (58 * Scale), Position.Y + (10 * Scale));
+                textPosition = new Vector2(Position.X + (58 * Scale), Position.Y + (10 * Scale));
             }
             else
             {
-                ft = new Vector2(Position.X + (136 * Scale), Position.Y + (10 * Scale));
+                textPosition = new Vector2(Position.X + (136 * Scale), Position.Y + (10 * Scale));
             }
-            float texof = 1f;
+            float alpha = 1f;
             if (!Enabled)
             {
-                texof = 0.5f;
+                alpha = 0.5f;
             }
-            float a = (float)color.A / 255;
-            Color fc = Color.White;
+            float fade = (float)color.A / 255;
             if (Checked)
             {
-                DrawText(batch, CaptionChecked, ft, fc * (a * texof));
+                DrawText(batch, CaptionChecked, textPosition, Color.White * (fade * alpha));
             }
             else
             {
-                DrawText(batch, CaptionUnChecked, ft, fc * (a * texof));
+                DrawText(batch, CaptionUnChecked, textPosition, Color.White * (fade * alpha));
             }
         }
 

@@ -195,7 +195,7 @@ namespace Vellalia.UI.Menu
             {
                 font.Spacing = 2;
                 fontTitel.Spacing = 0;
-                float a = (float)color.A / 255;
+                float alpha = (float)color.A / 255;
                 spriteBatch.Draw(
                     textureBackground, Position, null,
                     color, 0, Vector2.Zero, Scale, SpriteEffects.None, 0);
@@ -212,7 +212,7 @@ namespace Vellalia.UI.Menu
                     {
                         captionOffset.X -= 65;
                     }
-                    TextHelper.DrawTextEx(spriteBatch, fontTitel, Caption, Position + captionOffset, TextAlignment.taLeft, Scale, Color.Yellow*a);
+                    TextHelper.DrawTextEx(spriteBatch, fontTitel, Caption, Position + captionOffset, TextAlignment.taLeft, Scale, Color.Yellow*alpha);
                 }
             }
             finally
