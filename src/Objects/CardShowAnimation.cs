@@ -52,7 +52,7 @@ namespace Vellalia.Objects
 
                     int rWidth = (int)(Width * animationPosition);
                     cardDestRect.Width = rWidth;
-                    cardDestRect.X = (int)Position.X + ((int)Width / 2 - rWidth / 2);
+                    cardDestRect.X = (int)Position.X + (Width / 2 - rWidth / 2);
                 }
             }
         }

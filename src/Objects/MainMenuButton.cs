@@ -179,7 +179,7 @@ namespace Vellalia.Objects
 				font.Spacing = -5.0f;
 				if(Caption != "")
 				{
-					float alpha = (float)color.A / 255.0f;
+					float alpha = color.A / 255.0f;
 					
 					if (!Enabled)
 						alpha *= 0.5f;

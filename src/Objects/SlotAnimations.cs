@@ -197,7 +197,7 @@ namespace Vellalia.Objects
 			{
 				for (int j = 0; j < 3; j++)
 				{
-					if (!SlotInfo.IsScatter((SlotSymbol)slotmachine.StopValues.GetValues(i, j)))
+					if (!SlotInfo.IsScatter(slotmachine.StopValues.GetValues(i, j)))
 					{
 						SlotAnimation animation = animations[i, j];
 						if (animation != null) animation.Enabled = false;

@@ -120,7 +120,7 @@ namespace Vellalia.Objects
 				{
 					spriteBatch.Draw(textureSymbol, drawPosition - new Vector2(0, 107), Color.White);
 					spriteBatch.Draw(texture, drawPosition - new Vector2(0, 107), Color.White * ani.Position);
-					spriteBatch.Draw(textureGlow, drawPosition + new Vector2((float)(ReelInfo.Width / 2), (float)(ReelInfo.Height / 2)), null, Color.White, MathHelper.ToRadians(aniRot.Position * 360.0f), new Vector2(textureGlow.Width / 2, textureGlow.Height / 2), 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(textureGlow, drawPosition + new Vector2(ReelInfo.Width / 2, ReelInfo.Height / 2), null, Color.White, MathHelper.ToRadians(aniRot.Position * 360.0f), new Vector2(textureGlow.Width / 2, textureGlow.Height / 2), 1f, SpriteEffects.None, 0f);
 				}
 				finally
 				{
@@ -140,7 +140,7 @@ namespace Vellalia.Objects
                 SpriteBatchExtension.Begin(spriteBatch, SpriteSortMode.Deferred, BlendState.Additive, null, stencil, null);
 				try
 				{
-					spriteBatch.Draw(textureGlow, drawPosition + new Vector2((float)(ReelInfo.Width / 2), (float)(ReelInfo.Height / 2)), null, Color.White, MathHelper.ToRadians(aniRot.Position * 360f), new Vector2(textureGlow.Width / 2, textureGlow.Height / 2), 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(textureGlow, drawPosition + new Vector2(ReelInfo.Width / 2, ReelInfo.Height / 2), null, Color.White, MathHelper.ToRadians(aniRot.Position * 360f), new Vector2(textureGlow.Width / 2, textureGlow.Height / 2), 1f, SpriteEffects.None, 0f);
 				}
 				finally
 				{
@@ -161,7 +161,7 @@ namespace Vellalia.Objects
                 SpriteBatchExtension.Begin(spriteBatch, SpriteSortMode.Deferred, BlendState.Additive, null, stencil, null);
 				try
 				{
-					spriteBatch.Draw(textureGlow, drawPosition + new Vector2((float)(ReelInfo.Width / 2), (float)(ReelInfo.Height / 2)), null, Color.White * (0.75f * ani.Position), MathHelper.ToRadians(aniRot.Position * -360f), new Vector2(textureGlow.Width / 2, textureGlow.Height / 2), 1f, SpriteEffects.None, 0f);
+					spriteBatch.Draw(textureGlow, drawPosition + new Vector2(ReelInfo.Width / 2, ReelInfo.Height / 2), null, Color.White * (0.75f * ani.Position), MathHelper.ToRadians(aniRot.Position * -360f), new Vector2(textureGlow.Width / 2, textureGlow.Height / 2), 1f, SpriteEffects.None, 0f);
 				}
 				finally
 				{

@@ -424,8 +424,8 @@ namespace Vellalia.Reels
             if (Shaking)
             {
                 ShakingValue = new Vector2(
-                    (float)CasinoRNG.GetNumberRange(-6, 6),
-                    (float)CasinoRNG.GetNumberRange(-6, 6));
+                    CasinoRNG.GetNumberRange(-6, 6),
+                    CasinoRNG.GetNumberRange(-6, 6));
             }
 
             winlineAnimation.Update(gameTime);

@@ -14,7 +14,7 @@ namespace Vellalia.Core.UI
     {
         public Rectangle Bounds
         {
-            get { return new Rectangle((int)X, (int)Y, width, height); }
+            get { return new Rectangle(X, Y, width, height); }
         }
         public int X { get; set; }
         public int Y { get; set; }
@@ -196,7 +196,7 @@ namespace Vellalia.Core.UI
             SpriteBatchExtension.Begin(spriteBatch);
             try
             {
-                spriteBatch.Draw(texture, new Rectangle((int)X, (int)Y, Width, Height), SrcRect, FadeColor);
+                spriteBatch.Draw(texture, new Rectangle(X, Y, Width, Height), SrcRect, FadeColor);
             }
             finally
             {

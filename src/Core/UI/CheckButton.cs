@@ -14,7 +14,7 @@ namespace Vellalia.Core.UI
     {
         public Rectangle Bounds
         {
-            get { return new Rectangle((int)X, (int)Y, width, height); }
+            get { return new Rectangle(X, Y, width, height); }
         }
         public int X { get; set; }
         public int Y { get; set; }

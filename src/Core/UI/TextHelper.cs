@@ -389,7 +389,7 @@ namespace Vellalia.Core.UI {
         /// <param name="fade">Fading coefficient [0..1]</param>
         /// <returns>Returns a faded color RGBA</returns>
         public static Color FadeColor(Color color, float fade) {
-            return new Color((int)(byte)Math.Round(color.R * fade), (int)(byte)Math.Round(color.G * fade), (int)(byte)Math.Round(color.B * fade), (int)(byte)Math.Round(255 * fade));
+            return new Color((byte)Math.Round(color.R * fade), (byte)Math.Round(color.G * fade), (byte)Math.Round(color.B * fade), (byte)Math.Round(255 * fade));
         }
     }
 }

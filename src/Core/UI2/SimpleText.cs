@@ -49,7 +49,7 @@ namespace Vellalia.Core.UI2
 			try
 			{
 				font.Spacing = Spacing;
-				Color textColor = TextColor * ((float)color.A / 255f);
+				Color textColor = TextColor * (color.A / 255f);
 				if (Multiline)
 					TextHelper.DrawTextMultiline(spriteBatch, font, Lines, 0, Position, Alignment, Scale, textColor);
 				else

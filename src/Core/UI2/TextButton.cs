@@ -221,7 +221,7 @@ namespace Vellalia.Core.UI2
 
 				if (Caption != "")
 				{
-					var alpha = (float)color.A / 255f;
+					var alpha = color.A / 255f;
 					if (!Enabled)
 						alpha = alpha * 0.5f;
 

@@ -286,7 +286,7 @@ namespace Vellalia.Core.UI2
 		
 		public static Color FadeColor(Color color, float fade)
 		{
-			return new Color((int)color.R, (int)color.G, (int)color.B, (int)(byte)(Math.Round((255.0f * fade))));
+			return new Color(color.R, color.G, color.B, (byte)(Math.Round((255.0f * fade))));
 		}
 
 		public static String[] textWrap(String sText, int maxLen)
