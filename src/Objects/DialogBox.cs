@@ -84,13 +84,13 @@ namespace Vellalia.Objects
 		public int Freispiele
 		{ 
 			get { return freispiele; } 
-			set { freispiele = value; freispiele.ToString(); }
+			set { freispiele = value; }
 		}
 
 		public int FeatureGewinn
 		{ 
 			get { return featureGewinn; } 
-			set { featureGewinn = value; featureGewinn.ToString(); }
+			set { featureGewinn = value; }
 		}
 		#endregion public properties
 		

@@ -202,9 +202,7 @@ namespace Vellalia.Objects
         {
             get
             {
-                Rectangle r = new Rectangle(manager.ScreenRect.Width / 2, 9, textureShine.Width, textureShine.Height);
-
-                return r;
+                return new Rectangle(manager.ScreenRect.Width / 2, 9, textureShine.Width, textureShine.Height);
             }
         }
     }

@@ -248,7 +248,6 @@ namespace Vellalia.Reels
 
 					if ( lineIndex >= drawList.Count )
 					{
-						lineIndex--;
 						lineIndex = -1;
 						drawList[0].Start();
 						loop = true;
@@ -354,7 +353,6 @@ namespace Vellalia.Reels
 		public void PlayWinSound(bool feature)
 		{
 			float animDuration = WinLineHelper.WinAnimationDuration(payLines);
-			animDuration = WinLineHelper.WinAnimationDuration(payLines);
 
 			Timers.StartTimer(timerFinished, TimeSpan.FromMilliseconds(animDuration + 600)); 
 			payLines.CalcTotalWin();

@@ -201,7 +201,6 @@ namespace Vellalia.Reels
             get
             {
                 Viewport virtualViewport = manager.GraphicsDevice.Viewport;
-                virtualViewport = manager.GraphicsDevice.Viewport;
 
                 Matrix projection = Matrix.CreateTranslation(-0.5f, -0.5f, 0) *
                                     Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4,
@@ -975,7 +974,7 @@ namespace Vellalia.Reels
                 // spin with current speed
                 SlotLines[i].Spin(stopValues, 
                     current_speed,
-                    (stopValues.ScatterCountToLine(i) >= 2) ? true : overrun );
+                    stopValues.ScatterCountToLine(i) >= 2 || overrun);
 
                 // speed up spin speed for slower reel stops
                 if (i < SlotLines.Count - 1)
@@ -1084,7 +1083,6 @@ namespace Vellalia.Reels
             // unmodified animation map
             int[,] tempmap = new int[5, 3];
             payLines.ToAnimationMap(ref tempmap, false);
-            bool alert = PayLines.WinAlert;
         
             for (int i = tempmap.GetLowerBound(0); i <= tempmap.GetUpperBound(0); i++)
             {
@@ -1096,7 +1094,7 @@ namespace Vellalia.Reels
                                i, j,
                                stopValues.GetValues(i, j),
                                false,
-                               tempmap[i, j] > 1 ? true : false);
+                               tempmap[i, j] > 1);
 
                         slotLines[i].SetAnimation(j, true);
                     }
@@ -1116,7 +1114,7 @@ namespace Vellalia.Reels
             {
                 for (int j = tempmap.GetLowerBound(1); j <= tempmap.GetUpperBound(1); j++)
                 {
-                    slotLines[i].SwitchLight(j, (tempmap[i, j] == 0) ? false : true);
+                    slotLines[i].SwitchLight(j, tempmap[i, j] != 0);
                 }
             }
         }
@@ -1130,7 +1128,7 @@ namespace Vellalia.Reels
             {
                 for (int j = tempmap.GetLowerBound(1); j <= tempmap.GetUpperBound(1); j++)
                 {
-                    slotLines[i].SwitchLight(j, (tempmap[i, j] == 0) ? false : true);
+                    slotLines[i].SwitchLight(j, tempmap[i, j] != 0);
                 }
             }
         }

@@ -2,7 +2,6 @@ using System;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input.Touch;
-using Microsoft.Xna.Framework.Graphics;
 using Vellalia.Core.Interfaces;
 using Vellalia.Core.Widgets;
 using Vellalia.Core.RNG;

@@ -226,12 +226,11 @@ namespace Vellalia.Core.Serialization
 				}
 			}
 			
-			byte[] data = byteArray;
 			using(IsolatedStorageFile storage = IsolatedStorageFile.GetUserStoreForApplication())
 			{
 				using (IsolatedStorageFileStream file = storage.CreateFile(fileName))
 				{
-					file.Write(data, 0, data.Length);
+					file.Write(byteArray, 0, byteArray.Length);
 				}
 			}
 		}

@@ -63,9 +63,7 @@ namespace Vellalia.UI.Menu
                 if (!Enabled)
                     alpha = 0.5f;
 
-                float alpha2 = color.A / 255f;
-
-                alpha *= alpha2;
+                alpha *= color.A / 255f;
 
                 spriteBatch.Draw(texture, Position, sourceRect, Color.White*alpha, 0f, Vector2.Zero, Scale, SpriteEffects.None, 0.0f);
 
