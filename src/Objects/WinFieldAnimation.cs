@@ -55,7 +55,7 @@ namespace Vellalia.Objects
         private int _state = -1;
         public void Start(int basevalue, int value, TimeSpan time)
         {
-            TopLeft = new Vector2(TopLeft.X, 768);
+            TopLeft = new Vector2(TopLeft.X, manager.ScreenRect.Height);
             Scale = 0f;
             text.Scale = 0f;
             enabled = true;

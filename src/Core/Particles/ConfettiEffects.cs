@@ -48,7 +48,7 @@ namespace Vellalia.Core.Particles
 			{
 				Vector2 position = new Vector2(0,-CasinoRNG.GetNumberRange(30,400));
 				position.X = CasinoRNG.GetNumberRange(0, 800);
-				this.Start(position, CasinoRNG.GetNumberRange(0,100), 1.0f, colors[CasinoRNG.GetNumberRange(0, 6)]);
+				this.Start(position, CasinoRNG.GetNumberRange(0,100), 1.0f, colors[CasinoRNG.GetNumberRange(0, colors.Length)]);
 			}
 		}
 		public void StartRandom(Color color)
