@@ -81,11 +81,11 @@ namespace Vellalia.Core.UI
 
         protected void InitRects()
         {
-            int localX = 0;
+            int x = 0;
             for(int i = srcRects.GetLowerBound(0); i <= srcRects.GetUpperBound(0); i++)
             {
-                srcRects[i] = new Rectangle(localX, 0, width, height);
-                localX += width;
+                srcRects[i] = new Rectangle(x, 0, width, height);
+                x += width;
             }
         }
         

@@ -70,11 +70,11 @@ namespace Vellalia.Core.UI
 
         protected void InitRects()
         {
-            int localX = 0;
+            int x = 0;
             for(int i = srcRects.GetLowerBound(0); i <= srcRects.GetUpperBound(0); i++)
             {
-                srcRects[i] = new Rectangle(localX, 0, width, height);
-                localX += width;
+                srcRects[i] = new Rectangle(x, 0, width, height);
+                x += width;
             }
         }
         
@@ -82,21 +82,21 @@ namespace Vellalia.Core.UI
         {
             get
             {
-                int localOffset = Checked ? 0 : 3;
+                int offset = Checked ? 0 : 3;
                 if(enabled)
                 {
                     if (isPressed)
                     {
-                        return srcRects[localOffset + 2];
+                        return srcRects[offset + 2];
                     }
                     else
                     {
-                        return srcRects[localOffset];
+                        return srcRects[offset];
                     }
                 }
                 else
                 {
-                    return srcRects[localOffset + 1];
+                    return srcRects[offset + 1];
                 }
             }
         }
